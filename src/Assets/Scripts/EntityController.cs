@@ -299,7 +299,7 @@ public class EntityController : MonoBehaviour {
 	public bool canMoveUp(){
 		LevelData level = LevelLoading.Instance.LevelSelected;
 
-		if(entity.CurrentLineNro>1 && level.Lines[entity.CurrentLineNro-2].Cells[entity.CurrentFloorTile.TileNumber-1].FloorType == FloorType.MOVE){
+		if(entity.CurrentLineNro>1 && level.Lines[entity.CurrentLineNro-2].Cells[entity.CurrentFloorTile.TileNumber-1].FloorType == TileType.GOOD){
 			return true;
 		}
 
@@ -309,7 +309,7 @@ public class EntityController : MonoBehaviour {
 	public bool canMoveDown(){
 		LevelData level = LevelLoading.Instance.LevelSelected;
 		int linesCount = level.Lines.Count;
-		if(entity.CurrentLineNro<linesCount && level.Lines[entity.CurrentLineNro].Cells[entity.CurrentFloorTile.TileNumber-1].FloorType == FloorType.MOVE){
+		if(entity.CurrentLineNro<linesCount && level.Lines[entity.CurrentLineNro].Cells[entity.CurrentFloorTile.TileNumber-1].FloorType == TileType.GOOD){
 			return true;
 		}
 

@@ -225,7 +225,7 @@ public class UnitInfoController : MonoBehaviour, ImprovementSuscriptor.IUnitImpr
 
 		ZombiePreview = entity.PrevisualizationEntity;
 		Attack attackConfig = entity.EntityRelated.AttackConfig;
-		attackTypeImg.sprite = attackConfig.Type == AttackType.MELEE ? meleeAttackSprite : (attackConfig.Type==AttackType.RANGE) ? rangeAttackSprite : explosiveAttackSprite;
+		attackTypeImg.sprite = attackConfig.Type == AttackType.MELEE ? meleeAttackSprite : (attackConfig.Type==AttackType.RANGED) ? rangeAttackSprite : explosiveAttackSprite;
 
 		friendlyFireNoTxt.text = attackConfig.FriendlyFire ? currentLang.getString("yes") : currentLang.getString("no");
 		friendlyFireNoTxt.color = attackConfig.FriendlyFire ? negativeColor : positiveColor;

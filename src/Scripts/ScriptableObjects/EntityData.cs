@@ -17,7 +17,7 @@ public class EntityData : ScriptableObject
         }
 
 
-        [EnumFlags]
+        [EnumFlag]
         public DeployType deployType;
 
         public bool line = true;

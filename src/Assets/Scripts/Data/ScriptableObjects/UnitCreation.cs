@@ -70,7 +70,7 @@ public class UnitCreation : ISerializationCallbackReceiver, ICloneable {
     }
 
     public override string ToString() {
-        return creationTime.Ticks + ";" + entityDataRelated.name;
+        return creationTime.Ticks + ";" + entityDataRelated.name + ";" + amount;
     }
 
     public static UnitCreation Parse(string data) {
@@ -78,10 +78,11 @@ public class UnitCreation : ISerializationCallbackReceiver, ICloneable {
         string[] parts = data.Split(';');
         unitCreation.CreationTime = new DateTime(long.Parse(parts[0]));
         unitCreation.entityDataRelated = Resources.Load("Units/" + parts[1]) as EntityData;
+        unitCreation.amount = int.Parse(parts[2]);
         return unitCreation;
     }
 
     public object Clone() {
-        return new UnitCreation();
+        return new UnitCreation(EntityDataRelated, CreationTime, Amount);
     }
 }

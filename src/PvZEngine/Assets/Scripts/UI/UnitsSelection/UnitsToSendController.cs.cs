@@ -160,7 +160,7 @@ public class UnitsToSendController :
         {
             slotsSetController.LevelSelected = LevelLoading.Instance.LevelSelected;
 
-            Hashtable unitsRecieved = pd.ht;
+            Hashtable unitsRecieved = pd.data;
             slotsSetController.setUnitsToSend((List<UnitDetail>)unitsRecieved["UnitsSet"]);
 
             Destroy(pd.gameObject);

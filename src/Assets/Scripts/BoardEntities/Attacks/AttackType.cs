@@ -1,0 +1,9 @@
+public enum AttackType
+{
+    MELEE,
+    RANGED
+}
+
+public enum UnitType
+{
+}

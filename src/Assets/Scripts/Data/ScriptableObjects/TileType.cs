@@ -1,0 +1,10 @@
+namespace ReferenceBoard { }
+
+public enum TileType
+{
+    GOOD,
+    HIDDEN,
+    GO_UP,
+    GO_DOWN,
+    GO_BOTH
+}

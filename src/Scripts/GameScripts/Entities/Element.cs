@@ -1,0 +1,7 @@
+public enum Element
+{
+    NEUTRAL,
+    ICE,
+    FIRE,
+    ELECTRIC
+}

@@ -1,0 +1,11 @@
+public enum GeneralImprovementType
+{
+    None,
+    Autoloot,
+    BreedingLimitLevel,
+    ResourcesDropLevel,
+    SlotAmountBreeding,
+    SlotAmountDeploy,
+    UnitInGameLimitLevel,
+    UnitLimitLevel
+}

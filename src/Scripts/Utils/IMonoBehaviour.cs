@@ -1,0 +1,4 @@
+public interface IMonoBehaviour
+{
+    bool exists();
+}

@@ -1,0 +1,7 @@
+public enum KeyRegionName
+{
+    GUERRILLA,
+    ROBOTS,
+    CLANS,
+    UNUSED
+}
