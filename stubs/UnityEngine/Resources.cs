@@ -309,7 +309,7 @@ namespace UnityEngine
             if (types.TryGetValue(name, out Type t)) return t;
             t = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
-                .Where(x => x.FullName == name || x.Name == name)
+                .Where(x => x.FullName == name || x.Name == name && (x.Assembly == typeof(Object).Assembly || x.Assembly.GetName().Name == "Assembly-CSharp"))
                 .OrderBy(x => x.FullName == name ? 0 : 1).ThenBy(x => x.Assembly == typeof(Object).Assembly ? 1 : 0).FirstOrDefault();
             if (t == null) throw new InvalidOperationException("Unknown type in data: " + name);
             return types[name] = t;
@@ -351,15 +351,17 @@ namespace UnityEngine
         }
 
         /// <summary>Sets the object's serialised fields (or, for the engine's own components, properties) from a JSON object.</summary>
-        public static void Fill(object target, JsonElement json, GameObject root)
+        /// <summary>In an asset's or a component's object "type" names the class, and "@type" the field named type.</summary>
+        public static void Fill(object target, JsonElement json, GameObject root, bool classNamed = true)
         {
             Type type = target.GetType();
             foreach (JsonProperty prop in json.EnumerateObject())
             {
-                if (prop.Name == "type") continue;
-                FieldInfo f = Serialization.FindField(type, prop.Name);
+                if (prop.Name == "type" && classNamed) continue;
+                string name = classNamed && prop.Name == "@type" ? "type" : prop.Name;
+                FieldInfo f = Serialization.FindField(type, name);
                 if (f != null) { f.SetValue(target, Convert(prop.Value, f.FieldType, root)); continue; }
-                PropertyInfo pi = type.GetProperty(prop.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                PropertyInfo pi = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (pi != null && pi.CanWrite) { pi.SetValue(target, Convert(prop.Value, pi.PropertyType, root)); continue; }
                 Debug.LogWarning("Data: no field '" + prop.Name + "' on " + type.Name);
             }
@@ -401,7 +403,7 @@ namespace UnityEngine
                 return list;
             }
             object obj = Serialization.New(t);
-            Fill(obj, e, root);
+            Fill(obj, e, root, false);
             Serialization.FillNulls(obj);
             (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return obj;

@@ -1,0 +1,66 @@
+using Spriter2UnityDX;
+using UnityEngine;
+using UnityEngine.UI;
+using static NotSoDead.Player.Build;
+
+namespace NotSoDead.Player
+{
+    /// <summary>The builders of the scenes the game loads: only what the scenes' jobs touch.</summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            EngineDriver.RegisterScene("Splash", Splash);
+            EngineDriver.RegisterScene("Proto splash", ProtoSplash);
+            EngineDriver.RegisterScene("MainMenu", MainMenu);
+            EngineDriver.RegisterScene("Game", Game);
+        }
+
+        static void Splash()
+        {
+            Camera();
+            EventSystem();
+            Canvas canvas = Canvas("Canvas");
+            Text touch = Label("TouchToStart", canvas.transform, "TOUCH TO START");
+
+            GameObject splash = Obj("Splash");
+            splash.AddComponent<EntityRenderer>().enabled = false;
+            Animator animator = splash.AddComponent<Animator>();
+            animator.events.Add(new AnimatorEvent { trigger = "Entry", time = 1f, function = "OnBackgroundFinished" });
+            animator.events.Add(new AnimatorEvent { trigger = "Entry", time = 2.5f, function = "OnSplashFinished" });
+            Splash script = splash.AddComponent<global::Splash>();
+            script.touchToStartTxt = touch;
+            script.logoStartWaitingTime = 0.5f;
+
+            Set(Obj("DalvoBexLogo").AddComponent<DalvoBexLogo>(), "logoMusicEvent", "event:/Music/Logo");
+        }
+
+        static void ProtoSplash()
+        {
+            Camera();
+            Canvas canvas = Canvas("Canvas");
+            Label("PressAnyKey", canvas.transform, "PRESS ANY KEY");
+            GameObject loading = Ui("LoadingPanel", canvas.transform, false);
+            Label("LoadingText", loading.transform, "Loading...");
+            Obj("Protosplash").AddComponent<Protosplash>().loadingPanel = loading;
+        }
+
+        static void MainMenu()
+        {
+            Camera();
+            EventSystem();
+            Canvas("Canvas Messages");
+            Canvas canvas = Canvas("Canvas");
+            GameObject loading = Ui("LoadingPanel", canvas.transform, false);
+            Label("LoadingText", loading.transform, "Loading...");
+            Obj("MainMenu").AddComponent<MainMenuController>().loadingPanel = loading;
+        }
+
+        static void Game()
+        {
+            Camera();
+            EventSystem();
+            Canvas("Canvas Messages");
+        }
+    }
+}
