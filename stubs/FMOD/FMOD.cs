@@ -63,6 +63,8 @@ namespace FMODUnity
         internal static readonly List<FMOD.Studio.EventState> instances = new List<FMOD.Studio.EventState>();
         internal static readonly List<string> oneShots = new List<string>();
 
+        static RuntimeManager() { Engine.resetters.Add(() => { volumes.Clear(); instances.Clear(); oneShots.Clear(); }); }
+
         /// <summary>"bus:/Music" holds the events under "event:/Music"; the master bus "bus:/" holds all.</summary>
         internal static string BusOf(string busPath) { return "event:/" + busPath.Substring("bus:/".Length); }
 

@@ -43,7 +43,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
-                    if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
+                    if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
                     if (f.DeclaringType.Assembly == stubs) { list.Add(f); continue; }
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType)) list.Add(f);
                 }
@@ -191,13 +191,13 @@ namespace UnityEngine
                 map[c] = copy;
                 pairs.Add((c, copy));
             }
+            foreach (Component copy in go.components.Skip(1)) Engine.ComponentAdded(copy);
             foreach (Transform child in source.transform.children)
             {
                 GameObject childCopy = Build(child.gameObject, map, pairs);
                 childCopy.transform.parentTransform = go.transform;
                 go.transform.children.Add(childCopy.transform);
             }
-            foreach (Component copy in go.components.Skip(1)) Engine.ComponentAdded(copy);
             return go;
         }
     }
