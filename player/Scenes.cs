@@ -40,9 +40,7 @@ namespace NotSoDead.Player
             Camera();
             Canvas canvas = Canvas("Canvas");
             Label("PressAnyKey", canvas.transform, "PRESS ANY KEY");
-            GameObject loading = Ui("LoadingPanel", canvas.transform, false);
-            Label("LoadingText", loading.transform, "Loading...");
-            Obj("Protosplash").AddComponent<Protosplash>().loadingPanel = loading;
+            Obj("Protosplash").AddComponent<Protosplash>().loadingPanel = LoadingPanel(canvas);
         }
 
         static void MainMenu()
@@ -51,9 +49,15 @@ namespace NotSoDead.Player
             EventSystem();
             Canvas("Canvas Messages");
             Canvas canvas = Canvas("Canvas");
+            Obj("MainMenu").AddComponent<MainMenuController>().loadingPanel = LoadingPanel(canvas);
+        }
+
+        /// <summary>The scene's own loading panel, hidden until a level loads.</summary>
+        static GameObject LoadingPanel(Canvas canvas)
+        {
             GameObject loading = Ui("LoadingPanel", canvas.transform, false);
             Label("LoadingText", loading.transform, "Loading...");
-            Obj("MainMenu").AddComponent<MainMenuController>().loadingPanel = loading;
+            return loading;
         }
 
         static void Game()

@@ -81,12 +81,12 @@ namespace UnityEngine
             if (!c.awoken)
             {
                 c.awoken = true;
-                if (c is MonoBehaviour) CallMessage(c, "Awake");
+                if (c is MonoBehaviour) CallMethod(c, "Awake");
             }
             if (c is Behaviour b && b.isEnabled && !b.enabledCalled && !b.destroyed && b.gameObject.hierarchyActive)
             {
                 b.enabledCalled = true;
-                if (c is MonoBehaviour) CallMessage(c, "OnEnable");
+                if (c is MonoBehaviour) CallMethod(c, "OnEnable");
                 if (!b.started && !startQueue.Contains(b)) startQueue.Add(b);
             }
         }
@@ -96,7 +96,7 @@ namespace UnityEngine
             if (c is Behaviour b && b.enabledCalled)
             {
                 b.enabledCalled = false;
-                if (c is MonoBehaviour) CallMessage(c, "OnDisable");
+                if (c is MonoBehaviour) CallMethod(c, "OnDisable");
             }
             if (c is MonoBehaviour mb) StopCoroutines(mb);
         }
@@ -105,7 +105,7 @@ namespace UnityEngine
         {
             if (b.gameObject == null || !b.gameObject.hierarchyActive) return;
             if (b.isEnabled) Activate(b);
-            else if (b.enabledCalled) { b.enabledCalled = false; if (b is MonoBehaviour) CallMessage(b, "OnDisable"); }
+            else if (b.enabledCalled) { b.enabledCalled = false; if (b is MonoBehaviour) CallMethod(b, "OnDisable"); }
         }
 
         // ---- messages ----
@@ -122,8 +122,6 @@ namespace UnityEngine
             return found;
         }
 
-        static void CallMessage(Component c, string name) { CallMethod(c, name); }
-
         /// <summary>Calls the method by name (private too); an IEnumerator result runs as a coroutine.</summary>
         internal static bool CallMethod(Component c, string name, object arg = null)
         {
@@ -137,6 +135,15 @@ namespace UnityEngine
             }
             catch (TargetInvocationException ex) { LogException(ex.InnerException ?? ex); }
             return true;
+        }
+
+        /// <summary>Calls the method on every script of the object; false when none has it.</summary>
+        internal static bool SendToScripts(GameObject go, string name)
+        {
+            bool received = false;
+            foreach (Component c in go.components.ToArray())
+                if (c is MonoBehaviour && !c.destroyed && CallMethod(c, name)) received = true;
+            return received;
         }
 
         static object DefaultOf(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : null; }
@@ -227,7 +234,7 @@ namespace UnityEngine
             else if (obj is Component c && !(c is Transform))
             {
                 Deactivate(c);
-                if (c.awoken && c is MonoBehaviour) CallMessage(c, "OnDestroy");
+                if (c.awoken && c is MonoBehaviour) CallMethod(c, "OnDestroy");
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
             }
@@ -245,7 +252,7 @@ namespace UnityEngine
             }
             foreach (Transform child in go.transform.children.ToArray()) DestroyGameObject(child.gameObject);
             foreach (Component c in go.components.ToArray())
-                if (c.awoken && c is MonoBehaviour && !c.destroyed) CallMessage(c, "OnDestroy");
+                if (c.awoken && c is MonoBehaviour && !c.destroyed) CallMethod(c, "OnDestroy");
             foreach (Component c in go.components) c.destroyed = true;
             if (go.transform.parentTransform != null) go.transform.parentTransform.children.Remove(go.transform);
             go.destroyed = true;
@@ -321,7 +328,7 @@ namespace UnityEngine
                     if (b.destroyed || b.started) continue;
                     if (!b.isActiveAndEnabled) continue;
                     b.started = true;
-                    if (b is MonoBehaviour) CallMessage(b, "Start");
+                    if (b is MonoBehaviour) CallMethod(b, "Start");
                 }
             }
         }

@@ -204,10 +204,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            bool received = false;
-            foreach (Component c in go.components.ToArray())
-                if (c is MonoBehaviour && !c.destroyed && Engine.CallMethod(c, methodName)) received = true;
-            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            if (!Engine.SendToScripts(go, methodName)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
         public bool CompareTag(string t) { return go.tag == t; }
     }

@@ -107,10 +107,7 @@ namespace UnityEngine
                 left -= Time.deltaTime * speed;
                 if (left > 0f) { pending[i] = (left, function); continue; }
                 pending.RemoveAt(i--);
-                bool received = false;
-                foreach (Component c in gameObject.components.ToArray())
-                    if (c is MonoBehaviour && !c.destroyed && Engine.CallMethod(c, function)) received = true;
-                if (!received) Debug.LogError("AnimationEvent '" + function + "' has no receiver!");
+                if (!Engine.SendToScripts(gameObject, function)) Debug.LogError("AnimationEvent '" + function + "' has no receiver!");
                 if (destroyed || !gameObject.activeInHierarchy) return;
             }
         }
@@ -149,21 +146,22 @@ namespace UnityEngine
                 return cams.FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? cams.FirstOrDefault();
             }
         }
-        float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
         /// <summary>Fixed orthographic mapping: the screen's centre is the camera's position.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
+        public Vector3 ScreenToWorldPoint(Vector3 position) { return ScreenToWorld(position, transform.position, orthographicSize); }
+        public Vector3 WorldToScreenPoint(Vector3 position) { return WorldToScreen(position, transform.position, orthographicSize); }
+        /// <summary>Through the main camera, or a default one at the origin when the scene has none.</summary>
+        internal static Vector3 ToWorld(Vector3 screen) { Camera cam = main; return cam != null ? cam.ScreenToWorldPoint(screen) : ScreenToWorld(screen, Vector3.zero, 5f); }
+        internal static Vector3 ToScreen(Vector3 world) { Camera cam = main; return cam != null ? cam.WorldToScreenPoint(world) : WorldToScreen(world, Vector3.zero, 5f); }
+        static Vector3 ScreenToWorld(Vector3 p, Vector3 centre, float size)
         {
-            Vector3 c = transform.position;
-            return new Vector3(c.x + (position.x - Screen.width / 2f) * UnitsPerPixel, c.y + (position.y - Screen.height / 2f) * UnitsPerPixel, position.z);
+            float unit = size * 2f / Screen.height;
+            return new Vector3(centre.x + (p.x - Screen.width / 2f) * unit, centre.y + (p.y - Screen.height / 2f) * unit, p.z);
         }
-        public Vector3 WorldToScreenPoint(Vector3 position)
+        static Vector3 WorldToScreen(Vector3 p, Vector3 centre, float size)
         {
-            Vector3 c = transform.position;
-            return new Vector3((position.x - c.x) / UnitsPerPixel + Screen.width / 2f, (position.y - c.y) / UnitsPerPixel + Screen.height / 2f, 0f);
+            float unit = size * 2f / Screen.height;
+            return new Vector3((p.x - centre.x) / unit + Screen.width / 2f, (p.y - centre.y) / unit + Screen.height / 2f, 0f);
         }
-        internal static Vector3 ToWorld(Vector3 screen) { Camera cam = main; return cam != null ? cam.ScreenToWorldPoint(screen) : new Camera().ScreenToWorldFixed(screen); }
-        internal static Vector3 ToScreen(Vector3 world) { Camera cam = main; return cam != null ? cam.WorldToScreenPoint(world) : new Vector3(world.x * Screen.height / 10f + Screen.width / 2f, world.y * Screen.height / 10f + Screen.height / 2f); }
-        Vector3 ScreenToWorldFixed(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z); }
     }
 
     public class Canvas : Behaviour

@@ -115,16 +115,17 @@ namespace UnityEngine
                 return list;
             }
             if (!OwnAssembly(t) || !t.IsDefined(typeof(SerializableAttribute), false)) return value;
-            (value as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             object result = New(t);
             CopyFields(value, result, map, depth + 1);
-            (result as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return result;
         }
 
+        /// <summary>Copies the serialised fields, with the serialisation callbacks of both sides.</summary>
         internal static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
         {
+            (from as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             foreach (FieldInfo f in SerializedFields(from.GetType())) f.SetValue(to, Copy(f.GetValue(from), map, depth));
+            (to as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }
 
@@ -135,11 +136,9 @@ namespace UnityEngine
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
             {
-                (so as ISerializationCallbackReceiver)?.OnBeforeSerialize();
                 var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
-                Serialization.CopyFields(so, copy, null, 0);
                 copy.name = so.name + "(Clone)";
-                (copy as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+                Serialization.CopyFields(so, copy, null, 0);
                 return (T)(Object)copy;
             }
             GameObject source = original is Component c ? c.gameObject : (GameObject)(Object)original;
@@ -149,12 +148,7 @@ namespace UnityEngine
             {
                 var pairs = new List<(Component, Component)>();
                 clone = Build(source, map, pairs);
-                foreach (var (from, to) in pairs)
-                {
-                    (from as ISerializationCallbackReceiver)?.OnBeforeSerialize();
-                    Serialization.CopyFields(from, to, map, 0);
-                    (to as ISerializationCallbackReceiver)?.OnAfterDeserialize();
-                }
+                foreach (var (from, to) in pairs) Serialization.CopyFields(from, to, map, 0);
                 clone.name = source.name + "(Clone)";
                 if (parent != null)
                 {
@@ -271,8 +265,6 @@ namespace UnityEngine
                 asset.name = name;
                 loaded[path] = asset;
                 JsonAssets.Fill(asset, root, null);
-                Serialization.FillNulls(asset);
-                (asset as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 return asset;
             }
         }
@@ -287,12 +279,7 @@ namespace UnityEngine
                 go.name = name;
                 go.assetPath = path;
                 loaded[path] = go;
-                foreach (var (c, json) in fills)
-                {
-                    JsonAssets.Fill(c, json, go);
-                    Serialization.FillNulls(c);
-                    (c as ISerializationCallbackReceiver)?.OnAfterDeserialize();
-                }
+                foreach (var (c, json) in fills) JsonAssets.Fill(c, json, go);
                 return go;
             }
             finally { Engine.LoadingAsset--; }
@@ -350,8 +337,11 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Sets the object's serialised fields (or, for the engine's own components, properties) from a JSON object.</summary>
-        /// <summary>In an asset's or a component's object "type" names the class, and "@type" the field named type.</summary>
+        /// <summary>
+        /// Deserialises the object: sets its serialised fields (or, for the engine's own components, properties) from a JSON
+        /// object, fills the serialised nulls as Unity does, then calls OnAfterDeserialize. In an asset's or a component's
+        /// object "type" names the class, and "@type" the field named type.
+        /// </summary>
         public static void Fill(object target, JsonElement json, GameObject root, bool classNamed = true)
         {
             Type type = target.GetType();
@@ -365,6 +355,8 @@ namespace UnityEngine
                 if (pi != null && pi.CanWrite) { pi.SetValue(target, Convert(prop.Value, pi.PropertyType, root)); continue; }
                 Debug.LogWarning("Data: no field '" + prop.Name + "' on " + type.Name);
             }
+            Serialization.FillNulls(target);
+            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         public static object Convert(JsonElement e, Type t, GameObject root)
@@ -404,8 +396,6 @@ namespace UnityEngine
             }
             object obj = Serialization.New(t);
             Fill(obj, e, root, false);
-            Serialization.FillNulls(obj);
-            (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return obj;
         }
 
