@@ -8,14 +8,15 @@ namespace NotSoDead.Player
 {
     /// <summary>
     /// The start: does Unity's part (the scenes and the frame loop) and reads typed commands, one a line:
-    /// wait S | tap | key NAME | click NAME | drag NAME TARGET | mouse NAME | show | quit
+    /// wait S | tap | key NAME | click NAME | drag NAME TARGET | mouse NAME | hover NAME | set NAME VALUE | show | quit
+    /// (NAME#2: the second object of that name). The first argument names the scene to start in (default Splash).
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             Scenes.Register();
-            EngineDriver.LoadScene("Splash");
+            EngineDriver.LoadScene(args.Length > 0 ? args[0] : "Splash");
             Console.WriteLine("scene: " + EngineDriver.ActiveScene);
             string line;
             while (!EngineDriver.QuitRequested && (line = Console.ReadLine()) != null)
@@ -47,6 +48,10 @@ namespace NotSoDead.Player
                     string[] names = arg.Split(' ', 2);
                     EngineDriver.Drag(Find(names[0]), Find(names[1].Trim())); EngineDriver.Frame(); break;
                 case "mouse": EngineDriver.Mouse(Find(arg)); EngineDriver.Frame(); break;
+                case "hover": EngineDriver.Hover(Find(arg)); EngineDriver.Frame(); break;
+                case "set":
+                    int space = arg.LastIndexOf(' ');
+                    SetValue(Find(arg.Substring(0, space)), arg.Substring(space + 1)); EngineDriver.Frame(); break;
                 case "show": Show(); return;
                 default: Console.WriteLine("unknown command: " + parts[0]); return;
             }
@@ -62,13 +67,27 @@ namespace NotSoDead.Player
             return go;
         }
 
-        /// <summary>The active texts shown, by object path.</summary>
+        /// <summary>A user drags a slider to the value, or picks the dropdown's entry of that index.</summary>
+        static void SetValue(GameObject go, string value)
+        {
+            Slider slider = go.GetComponent<Slider>();
+            if (slider != null) slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            else go.GetComponent<Dropdown>().value = int.Parse(value);
+        }
+
+        /// <summary>The active texts shown, by object path; a path that repeats gets "#k" on its k-th object, in hierarchy order.</summary>
         static Dictionary<string, string> Texts()
         {
+            GameObject[] shown = EngineDriver.Hierarchy().Where(go => go.activeInHierarchy).ToArray();
+            var counts = shown.GroupBy(EngineDriver.PathOf).Where(g => g.Count() > 1).ToDictionary(g => g.Key, g => 0);
             var texts = new Dictionary<string, string>();
-            foreach (GameObject go in EngineDriver.Objects)
+            foreach (GameObject go in shown)
+            {
+                string path = EngineDriver.PathOf(go);
+                if (counts.ContainsKey(path)) path += "#" + ++counts[path];
                 foreach (Text t in go.GetComponents<Text>())
-                    if (t.isActiveAndEnabled && t.text.Length > 0) texts[EngineDriver.PathOf(go)] = t.text;
+                    if (t.isActiveAndEnabled && t.text.Length > 0) texts[path] = t.text;
+            }
             return texts;
         }
 
@@ -76,8 +95,10 @@ namespace NotSoDead.Player
         {
             Console.WriteLine("scene: " + EngineDriver.ActiveScene);
             foreach (var kv in Texts()) Console.WriteLine("  " + kv.Key + ": " + kv.Value);
+            var repeated = EngineDriver.Hierarchy().Where(o => o.activeInHierarchy).GroupBy(o => o.name).Where(g => g.Count() > 1).ToDictionary(g => g.Key, g => g.ToList());
+            Func<GameObject, string> name = o => repeated.TryGetValue(o.name, out var same) ? o.name + "#" + (same.IndexOf(o) + 1) : o.name;
             foreach (Entity e in UnityEngine.Object.FindObjectsOfType<Entity>().OrderBy(e => e.CurrentLineNro))
-                Console.WriteLine("  entity " + e.name + " line " + e.CurrentLineNro + " cell " + (e.CurrentFloorTile != null ? e.CurrentFloorTile.TileNumber : 0) + " HP " + e.HP + (e.IsEnemy ? " (human)" : " (zombie)"));
+                Console.WriteLine("  entity " + name(e.gameObject) + " line " + e.CurrentLineNro + " cell " + (e.CurrentFloorTile != null ? e.CurrentFloorTile.TileNumber : 0) + " HP " + e.HP + (e.IsEnemy ? " (human)" : " (zombie)"));
         }
     }
 }

@@ -197,7 +197,7 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         public static void Complete(this Tween t) { if (t.loops >= 0) t.Finish(); }
-        public static void Kill(this Tween t, bool complete = false) { if (complete) t.Finish(); t.active = false; }
+        public static void Kill(this Tween t, bool complete = false) { if (t == null) return; if (complete) t.Finish(); t.active = false; }
         public static bool IsActive(this Tween t) { return t.active; }
     }
 

@@ -378,10 +378,24 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { Input.Queue(key); }
         public static void Tap() { Input.QueueTap(); }
         public static void SetMouse(Vector3 screen) { Input.mousePositionValue = screen; }
-        /// <summary>An active object by name (the last made first), or by path "Parent/Child".</summary>
+        /// <summary>
+        /// An active object by name (the last made first), or by path "Parent/Child"; "NAME#2" is the second such
+        /// object in hierarchy order.
+        /// </summary>
         public static GameObject FindActive(string name)
         {
-            return Engine.SceneObjects().Reverse().FirstOrDefault(o => o.activeInHierarchy && (o.name == name || PathOf(o).EndsWith("/" + name)));
+            Func<GameObject, string, bool> named = (o, n) => o.activeInHierarchy && (o.name == n || PathOf(o).EndsWith("/" + n));
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int k))
+                return Hierarchy().Where(o => named(o, name.Substring(0, hash))).Skip(k - 1).FirstOrDefault();
+            return Engine.SceneObjects().Reverse().FirstOrDefault(o => named(o, name));
+        }
+        /// <summary>The scene's objects in hierarchy order: roots as made, each followed by its children in sibling order.</summary>
+        public static IEnumerable<GameObject> Hierarchy()
+        {
+            Func<Transform, IEnumerable<GameObject>> walk = null;
+            walk = t => new[] { t.gameObject }.Concat(t.children.ToArray().SelectMany(walk));
+            return Engine.SceneObjects().Where(o => o.transform.parent == null).SelectMany(o => walk(o.transform)).ToArray();
         }
         public static string PathOf(GameObject go)
         {
@@ -392,6 +406,7 @@ namespace UnityEngine
         public static void Click(GameObject target) { EventSystems.EventSystem.Click(target); }
         public static void Drag(GameObject source, GameObject target) { EventSystems.EventSystem.Drag(source, target); }
         public static void Mouse(GameObject target) { EventSystems.EventSystem.MouseOn(target); }
+        public static void Hover(GameObject target) { EventSystems.EventSystem.Hover(target); }
     }
 }
 

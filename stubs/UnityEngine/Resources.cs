@@ -394,6 +394,12 @@ namespace UnityEngine
                 foreach (JsonElement item in e.EnumerateArray()) list.Add(Convert(item, t.GetGenericArguments()[0], root));
                 return list;
             }
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(t) && e.ValueKind == JsonValueKind.Array)
+            {
+                var ev = (Events.UnityEventBase)Serialization.New(t);
+                ev.m_PersistentCalls = (List<Events.PersistentCall>)Convert(e, typeof(List<Events.PersistentCall>), root);
+                return ev;
+            }
             object obj = Serialization.New(t);
             Fill(obj, e, root, false);
             return obj;

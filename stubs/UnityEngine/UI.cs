@@ -2,7 +2,9 @@
 // the components keep their values; clicks, drags and pointer hits are delivered as Unity's event system does.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -11,14 +13,61 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    /// <summary>A listener saved in a scene or prefab: the target object, the method's name and an optional fixed argument.</summary>
     [Serializable]
-    public class UnityEvent
+    public class PersistentCall
+    {
+        public Object target;
+        public string method;
+        public string argument;
+        public Object objectArgument;
+
+        /// <summary>Calls the method on the target (on a GameObject: its own, else the first of its scripts that has it).</summary>
+        internal void Invoke(object dynamicArgument)
+        {
+            if (target == null) return;
+            object receiver = target;
+            MethodInfo m = Engine.FindMethod(target.GetType(), method);
+            if (m == null && target is GameObject go)
+                foreach (Component c in go.components)
+                    if (c is MonoBehaviour && (m = Engine.FindMethod(c.GetType(), method)) != null) { receiver = c; break; }
+            if (m == null) { Debug.LogError("Persistent listener: no method " + method + " on " + target.name); return; }
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType, dynamicArgument) };
+            UnityEvent.Guard(() => { try { m.Invoke(receiver, args); } catch (TargetInvocationException ex) { throw ex.InnerException ?? ex; } });
+        }
+
+        object Argument(Type type, object dynamicArgument)
+        {
+            if (objectArgument != null)
+                return objectArgument is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : objectArgument;
+            if (!string.IsNullOrEmpty(argument))
+                return type.IsEnum ? Enum.Parse(type, argument) : Convert.ChangeType(argument, type, CultureInfo.InvariantCulture);
+            return dynamicArgument;
+        }
+    }
+
+    /// <summary>The saved (persistent) calls of an event; Instantiate copies them, re-pointed into the copy.</summary>
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        public void AddPersistentCall(Object target, string method, object argument = null)
+        {
+            m_PersistentCalls.Add(new PersistentCall { target = target, method = method, objectArgument = argument as Object,
+                argument = argument is Object || argument == null ? null : Convert.ToString(argument, CultureInfo.InvariantCulture) });
+        }
+        protected void InvokePersistent(object dynamicArgument) { foreach (PersistentCall p in m_PersistentCalls.ToArray()) p.Invoke(dynamicArgument); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke() { foreach (UnityAction c in calls.ToArray()) Guard(() => c()); }
+        public void Invoke() { InvokePersistent(null); foreach (UnityAction c in calls.ToArray()) Guard(() => c()); }
         internal static void Guard(Action a)
         {
             try { a(); }
@@ -27,13 +76,13 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) UnityEvent.Guard(() => c(arg0)); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (UnityAction<T0> c in calls.ToArray()) UnityEvent.Guard(() => c(arg0)); }
     }
 }
 
@@ -60,6 +109,21 @@ namespace UnityEngine.EventSystems
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public Camera pressEventCamera { get { return Camera.main; } }
+    }
+
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, Drag = 5, EndDrag = 14 }
+
+    /// <summary>Sends the pointer events it receives to the persistent calls saved for that event id.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+        public List<Entry> triggers = new List<Entry>();
+        void Execute(EventTriggerType id, BaseEventData data) { foreach (Entry e in triggers.Where(t => t.eventID == id).ToArray()) e.callback.Invoke(data); }
+        public void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
+        public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
+        public void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
+        public void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
     }
 
     public struct RaycastResult
@@ -116,9 +180,19 @@ namespace UnityEngine.EventSystems
             Input.mousePositionValue = data.position;
             data.pointerEnter = target;
             Execute<IDragHandler>(source, h => h.OnDrag(data));
+            Execute<IPointerUpHandler>(source, h => h.OnPointerUp(data));
             Execute<IDropHandler>(target, h => h.OnDrop(data));
             Execute<IEndDragHandler>(source, h => h.OnEndDrag(data));
-            Execute<IPointerUpHandler>(source, h => h.OnPointerUp(data));
+        }
+
+        static GameObject hovered;
+        /// <summary>The pointer moves onto the object: the one it was over gets PointerExit, the new one PointerEnter.</summary>
+        internal static void Hover(GameObject target)
+        {
+            PointerEventData data = Pointer(target);
+            if (hovered != null) Execute<IPointerExitHandler>(hovered, h => h.OnPointerExit(data));
+            hovered = target;
+            Execute<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
         }
 
         /// <summary>The mouse moves onto a collider's object, is pressed and released there, and leaves.</summary>
