@@ -6,14 +6,16 @@ using static NotSoDead.Player.Build;
 namespace NotSoDead.Player
 {
     /// <summary>The builders of the scenes the game loads: only what the scenes' jobs touch.</summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
             EngineDriver.RegisterScene("Splash", Splash);
             EngineDriver.RegisterScene("Proto splash", ProtoSplash);
             EngineDriver.RegisterScene("MainMenu", MainMenu);
+            EngineDriver.RegisterScene("LevelSelector", LevelSelector);
             EngineDriver.RegisterScene("Game", Game);
+            EngineDriver.RegisterScene("GameOver", GameOver);
         }
 
         static void Splash()
@@ -43,28 +45,12 @@ namespace NotSoDead.Player
             Obj("Protosplash").AddComponent<Protosplash>().loadingPanel = LoadingPanel(canvas);
         }
 
-        static void MainMenu()
-        {
-            Camera();
-            EventSystem();
-            Canvas("Canvas Messages");
-            Canvas canvas = Canvas("Canvas");
-            Obj("MainMenu").AddComponent<MainMenuController>().loadingPanel = LoadingPanel(canvas);
-        }
-
         /// <summary>The scene's own loading panel, hidden until a level loads.</summary>
         static GameObject LoadingPanel(Canvas canvas)
         {
             GameObject loading = Ui("LoadingPanel", canvas.transform, false);
             Label("LoadingText", loading.transform, "Loading...");
             return loading;
-        }
-
-        static void Game()
-        {
-            Camera();
-            EventSystem();
-            Canvas("Canvas Messages");
         }
     }
 }

@@ -1,0 +1,15 @@
+using UnityEngine;
+using static NotSoDead.Player.Build;
+
+namespace NotSoDead.Player
+{
+    public static partial class Scenes
+    {
+        static void Game()
+        {
+            Camera();
+            EventSystem();
+            Canvas("Canvas Messages");
+        }
+    }
+}
