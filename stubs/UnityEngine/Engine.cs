@@ -406,6 +406,8 @@ namespace UnityEngine
         public static void Click(GameObject target) { EventSystems.EventSystem.Click(target); }
         public static void Drag(GameObject source, GameObject target) { EventSystems.EventSystem.Drag(source, target); }
         public static void Mouse(GameObject target) { EventSystems.EventSystem.MouseOn(target); }
+        /// <summary>A blank placeholder sprite, for what a scene file references as art.</summary>
+        public static Sprite Placeholder(string name) { return Sprite.Placeholder(name); }
         public static void Hover(GameObject target) { EventSystems.EventSystem.Hover(target); }
     }
 }
