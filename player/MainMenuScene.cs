@@ -20,10 +20,13 @@ namespace NotSoDead.Player
             EventSystem();
             Canvas("Canvas Messages");
             Canvas canvas = Canvas("Canvas");
-            Obj("MainMenu").AddComponent<MainMenuController>().loadingPanel = LoadingPanel(canvas);
+            GameObject loading = LoadingPanel(canvas);
 
-            // Every menu under the canvas; only the start menu is shown when the scene opens.
-            StartMenuController start = Menu<StartMenuController>("StartMenu", canvas, 0, true);
+            // Every menu under the canvas; only the start menu is shown when the scene opens. The start menu also holds the
+            // older main menu, MainMenuController (it loads the saves first; Escape there quits) with its list of every level.
+            GameObject startMenu = Ui("StartMenu", canvas.transform);
+            startMenu.AddComponent<MainMenuController>().loadingPanel = loading;
+            StartMenuController start = Music(startMenu.AddComponent<StartMenuController>(), 0);
             RegionMenuController region = Menu<RegionMenuController>("RegionMenu", canvas, 1);
             LevelMenuController level = Menu<LevelMenuController>("LevelMenu", canvas, 2);
             SchoolMenuController school = Menu<SchoolMenuController>("SchoolMenu", canvas, 3);
@@ -37,7 +40,10 @@ namespace NotSoDead.Player
             Set(master, "menues", new List<MenuController> { start, region, level, school, workshop, breeding, settings });
             Set(master, "infoController", info);
 
-            StartMenu(start, region, level, school, workshop, breeding, settings);
+            TransitionBtn conquest = StartMenu(start, region, level, school, workshop, breeding, settings);
+            RegionMenu(region, level);
+            LevelMenu(level, region, conquest);
+            SettingsMenu(settings);
             Back(region, start, true);
             Back(level, start, false);
             Back(school, start, true);
@@ -52,8 +58,9 @@ namespace NotSoDead.Player
             GlugAndResources(start, canvas.transform);
         }
 
-        /// <summary>The start menu: conquest (menus or map), school, workshop, breeding, settings; multiplayer and graveyard shown as labels.</summary>
-        static void StartMenu(StartMenuController start, RegionMenuController region, LevelMenuController level, MenuController school,
+        /// <summary>The start menu: conquest (menus or map), school, workshop, breeding, settings, multiplayer and graveyard labels,
+        /// and the older main menu's list of every level (MainMenuController.GoToLevel).</summary>
+        static TransitionBtn StartMenu(StartMenuController start, RegionMenuController region, LevelMenuController level, MenuController school,
             MenuController workshop, MenuController breeding, MenuController settings)
         {
             Transform t = start.transform;
@@ -71,14 +78,104 @@ namespace NotSoDead.Player
             Go("WorkshopBtn", t, start, workshop);
             Go("BreedingBtn", t, start, breeding);
             Go("SettingsBtn", t, start, settings);
+
+            LevelSelectionController allLevels = Ui("AllLevels", t).AddComponent<LevelSelectionController>();
+            allLevels.btnsContainer = allLevels.transform;
+            allLevels.levelBtnPrefab = Resources.Load<LevelStarter>("Prefabs/MainMenu/LevelBtn");
+            return conquest;
         }
 
-        /// <summary>A menu as the scene holds it: a UI object under the canvas with its controller, and the menu music's "Menu" parameter for it.</summary>
-        static T Menu<T>(string name, Canvas canvas, float music, bool active = false) where T : MenuController
+        /// <summary>The region menu: a tile per region (locked / incomplete / completed) whose button picks it, and the way on to the level menu.</summary>
+        static void RegionMenu(RegionMenuController region, LevelMenuController level)
         {
-            T menu = Ui(name, canvas.transform, active).AddComponent<T>();
+            TransitionBtn toLevels = region.gameObject.AddComponent<TransitionBtn>();
+            Set(toLevels, "fromGO", region);
+            Set(toLevels, "toGO", level);
+            Set(region, "transitionBtn", toLevels);
+            foreach (KeyRegionName key in new[] { KeyRegionName.GUERRILLA, KeyRegionName.ROBOTS, KeyRegionName.CLANS })
+            {
+                Button tile = Btn(key + "Btn", region.transform, region, "SelectRegion", key.ToString());
+                RegionController controller = tile.gameObject.AddComponent<RegionController>();
+                Set(controller, "keyRegionName", key);
+                Text name = Label("RegionName", tile.transform);
+                Set(controller, "incompleteRegionNameTxt", name);
+                Set(controller, "completeregionNameTxt", name);
+                GameObject incomplete = Ui("Incomplete", tile.transform);
+                Set(controller, "incompleteGO", incomplete);
+                Set(controller, "completeLabelTxt", Label("CompleteLabel", incomplete.transform));
+                Set(controller, "levelsCompletedTxt", Label("LevelsCompleted", incomplete.transform));
+                Image stars = Img("Completed", tile.transform, "RegionStars");
+                Set(controller, "completedGO", stars.gameObject);
+                Set(controller, "completedBackgroundImg", stars);
+                Set(controller, "starsCompletedTxt", Label("StarsCompleted", stars.transform));
+                Set(controller, "lockedGO", Img("Locked", tile.transform, "RegionLocked", false).gameObject);
+                Set(controller, "incompleteStarsSpr", EngineDriver.Placeholder("RegionStarsIncomplete"));
+                Set(controller, "completeStarsSpr", EngineDriver.Placeholder("RegionStarsComplete"));
+            }
+        }
+
+        /// <summary>The level menu: the region's levels (LevelSelectionController2) and the region button back to the region menu.</summary>
+        static void LevelMenu(LevelMenuController level, RegionMenuController region, TransitionBtn conquest)
+        {
+            Set(level, "titleTxt", Label("Title", level.transform));
+            TransitionBtn toRegions = Go("RegionBtn", level.transform, level, region);
+            Set(level, "regionTxt", Label("Text", toRegions.transform));
+            Set(level, "transitionBtn", toRegions);
+            Set(level, "startMenuTransitionBtn", conquest);
+
+            LevelSelectionController2 regionLevels = Ui("RegionLevels", level.transform).AddComponent<LevelSelectionController2>();
+            regionLevels.btnsContainer = regionLevels.transform;
+            regionLevels.transitionBtn = toRegions;
+            regionLevels.levelBtnPrefab = Resources.Load<LevelStarter>("Prefabs/MainMenu/LevelStarter");
+        }
+
+        /// <summary>The settings menu: sound and music sliders, reset, notifications, and the language chooser.</summary>
+        static void SettingsMenu(SettingsMenuController settings)
+        {
+            Transform t = settings.transform;
+            Set(settings, "settingsTitleTxt", Label("Title", t));
+            Set(settings, "sfxTxt", Label("SfxTxt", t));
+            Set(settings, "sfxSld", Sld("SfxSlider", t, settings, "SetSfxVolume"));
+            Set(settings, "musicTxt", Label("MusicTxt", t));
+            Set(settings, "musicSld", Sld("MusicSlider", t, settings, "SetMusicVolume"));
+            Set(settings, "resetTxt", Label("Text", Btn("ResetBtn", t, settings, "Reset").transform));
+            Set(settings, "notificationsTxt", Label("NotificationsTxt", t));
+            Sld("NotificationsSlider", t, settings, "SetNotifications");
+            Set(settings, "languageTxt", Label("LanguageTxt", t));
+            Button languageBtn = Btn("LanguageBtn", t);
+            Set(settings, "languageBtnTxt", Label("Text", languageBtn.transform));
+
+            GameObject panel = Ui("LanguagePanel", t, false);
+            Listen(languageBtn.onClick, panel, "SetActive", true);
+            Set(settings, "selectLanguageTxt", Label("SelectLanguageTxt", panel.transform));
+            foreach (string language in new[] { "English", "Spanish" })
+            {
+                Button button = Btn(language + "Btn", panel.transform, settings, "changeLanguage", language);
+                Listen(button.onClick, panel, "SetActive", false);
+                Set(settings, language.ToLower() + "Txt", Label("Text", button.transform));
+            }
+        }
+
+        /// <summary>A slider from 0 to 1 (at 1, as the scene saves it) whose moves call the target's method with the value.</summary>
+        static Slider Sld(string name, Transform parent, Object target, string method)
+        {
+            Slider slider = Ui(name, parent).AddComponent<Slider>();
+            slider.m_Value = 1f;
+            Listen(slider.onValueChanged, target, method);
+            return slider;
+        }
+
+        /// <summary>A menu as the scene holds it: its controller on a UI object under the canvas, hidden until a transition shows it.</summary>
+        static T Menu<T>(string name, Canvas canvas, float music) where T : MenuController
+        {
+            return Music(Ui(name, canvas.transform, false).AddComponent<T>(), music);
+        }
+
+        /// <summary>The menu music's "Menu" parameter value set when the menu is entered.</summary>
+        static T Music<T>(T menu, float value) where T : MenuController
+        {
             Set(menu, "musicParameterName", "Menu");
-            Set(menu, "musicParameterValue", music);
+            Set(menu, "musicParameterValue", value);
             return menu;
         }
 
