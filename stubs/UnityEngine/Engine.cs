@@ -77,7 +77,7 @@ namespace UnityEngine
 
         static void Activate(Component c)
         {
-            if (deferDepth > 0) { if (!deferred.Contains(c)) deferred.Add(c); return; }
+            if (deferDepth > 0) { if (!deferred.Exists(x => ReferenceEquals(x, c))) deferred.Add(c); return; }
             if (!c.awoken)
             {
                 c.awoken = true;
@@ -87,7 +87,7 @@ namespace UnityEngine
             {
                 b.enabledCalled = true;
                 if (c is MonoBehaviour) CallMethod(c, "OnEnable");
-                if (!b.started && !startQueue.Contains(b)) startQueue.Add(b);
+                if (!b.started && !startQueue.Exists(x => ReferenceEquals(x, b))) startQueue.Add(b);
             }
         }
 
@@ -316,6 +316,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>As in Unity, a component destroyed in the frame that made it never starts.</summary>
+        static bool DestroyDue(Component c)
+        {
+            return destroyQueue.Exists(d => d.due <= Time.time && (ReferenceEquals(d.obj, c) || ReferenceEquals(d.obj, c.gameObject)));
+        }
+
         static void RunStarts()
         {
             while (startQueue.Count > 0)
@@ -325,7 +331,7 @@ namespace UnityEngine
                 foreach (Component c in list)
                 {
                     var b = (Behaviour)c;
-                    if (b.destroyed || b.started) continue;
+                    if (b.destroyed || b.started || DestroyDue(b)) continue;
                     if (!b.isActiveAndEnabled) continue;
                     b.started = true;
                     if (b is MonoBehaviour) CallMethod(b, "Start");

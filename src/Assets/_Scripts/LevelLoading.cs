@@ -115,7 +115,7 @@ public class LevelLoading : MonoBehaviour {
 					currentTileData = possibleTiles[iterator];
 					iterator++;
 				}
-				if (floorTile.TileNumber > 0 && floorTile.TileNumber < nroCells) {
+				if (floorTile.TileNumber > 0 && floorTile.TileNumber <= nroCells) {
 
 					currentCellData = currentLineData.Cells[floorTile.TileNumber - 1];
 					floorTile.Sprite = (currentTileData.getSpriteByType(currentCellData.FloorType));

@@ -201,7 +201,7 @@ public class SlotUnitCreated : MonoBehaviour, ImprovementSuscriptor.IUnitImprove
             nameTxt.text = unitDetail.EntityDataRelated.NameToDisplay;
             entityRelated = unitDetail.EntityDataRelated;
             Locked = UnitLocks.getUnitLocks().isLocked(entityRelated);
-            Amount = 1000;
+            Amount = unitDetail.Quantity;
             UnitLevel = (Locked) ? 0 : GameProgress.getGameProgress().getUnitLevelNro(entityRelated);
         }
         else
