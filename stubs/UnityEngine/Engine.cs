@@ -352,7 +352,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+            foreach (GameObject go in objects.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); startQueue.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); updaters.Clear();
             deferred.Clear(); errors.Clear(); pendingScene = null; activeScene = ""; fixedAccumulator = 0f; quitRequested = false;
             foreach (Action r in resetters) r();
