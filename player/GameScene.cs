@@ -28,6 +28,7 @@ namespace NotSoDead.Player
             LevelLoading loading = Obj("LevelLoading").AddComponent<LevelLoading>();
             Obj("EntitiesPositionController").AddComponent<EntitiesPositionController>();
             List<Line> lines = Board();
+            Canvas background = Canvas("Canvas Background");
 
             Canvas canvas = Canvas("Canvas");
             Transform healthBars = Ui("HealthBars", canvas.transform).transform;
@@ -35,7 +36,7 @@ namespace NotSoDead.Player
             LevelDataController levelData = LevelDataPanel(canvas, objectives);
             FinishedGameController finished = FinishedGamePanel(canvas, objectives, gameManager);
             TutorialController tutorial = TutorialPanel(canvas, lines);
-            GameObject gameplay = GameplayGui(lines, tutorial, out SlotsDeployController deploy);
+            GameObject gameplay = GameplayGui(lines, tutorial, background, out SlotsDeployController deploy);
             UnitsToSendPanel(canvas, gameplay);
             SendUnitsPopupPanel(canvas);
 
@@ -46,7 +47,9 @@ namespace NotSoDead.Player
             Set(loading, "levelsEvent", "event:/Music/Levels");
             Set(loading, "bossEvent", "event:/Music/Boss");
 
-            Set(gameManager, "settingsScreen", Ui("SettingsScreen", canvas.transform, false));
+            ObjectivesGui(canvas, objectives);
+            BossPowers(gameplay.transform);
+            Set(gameManager, "settingsScreen", SettingsPanel(canvas, gameManager));
             Set(gameManager, "screenMask", screenMask);
             Set(gameManager, "gameMask", Obj("GameMask", null, false));
             Set(gameManager, "missionTgl", levelData.transform.Find("MissionToggle").GetComponent<Toggle>());
@@ -59,6 +62,8 @@ namespace NotSoDead.Player
             Set(gameManager, "slotsController", deploy);
             Set(gameManager, "flashImg", Img("Flash", canvas.transform, "flash", false));
             Set(gameManager, "zombieDroppedInGamePrefab", Resources.Load<ZombieDroppedInGame>("ZombieDropped"));
+            Set(gameManager, "firstTimeRewardPrefab", Resources.Load<RewardBox>("Prefabs/Game/RewardBox"));
+            Set(gameManager, "rewardPrefab", Resources.Load<RewardBox>("Prefabs/Game/RewardBox"));
             Set(gameManager, "guiEvent", "event:/SFX/GUI");
             Toggle speed = Ui("SpeedToggle", gameplay.transform).AddComponent<Toggle>();
             Listen(speed.onValueChanged, gameManager, "speedChange");
@@ -165,8 +170,27 @@ namespace NotSoDead.Player
             Set(controller, "retryBtn", Btn("Retry", owner.transform, gameManager, "RetryGame"));
             Set(controller, "nextLevelBtn", Btn("NextLevel", owner.transform, gameManager, "GoToNextLevel"));
             Set(controller, "defeatRetryBtnPosition", Ui("DefeatRetryPosition", owner.transform).GetComponent<RectTransform>());
-            Set(controller, "indicators", new List<ObjectiveIndicator>());
-            Set(controller, "resourcesDisplay", new List<ResourceDisplay>());
+            Transform stars = Ui("Stars", owner.transform).transform;
+            var indicators = new List<ObjectiveIndicator>();
+            for (int i = 1; i <= 3; i++)
+            {
+                ObjectiveIndicator star = Object.Instantiate(Resources.Load<ObjectiveIndicator>("UI/ObjectiveIndicator"), stars);
+                star.name = "Star" + i;
+                indicators.Add(star);
+            }
+            Set(controller, "indicators", indicators);
+            Transform resources = Ui("Resources", owner.transform).transform;
+            var displays = new List<ResourceDisplay>();
+            foreach (string name in new[] { "Glug", "Bones", "Brains" })
+            {
+                ResourceDisplay display = Ui(name, resources).AddComponent<ResourceDisplay>();
+                Set(display, "resourceIconImg", Img("Icon", display.transform));
+                Set(display, "resourceEmptyImg", Img("Empty", display.transform));
+                Set(display, "amountTxt", Label("Amount", display.transform));
+                Set(display, "resourceAssociated", new ResourceDetail(Resources.Load<Resource>("GameResources/" + name), 0));
+                displays.Add(display);
+            }
+            Set(controller, "resourcesDisplay", displays);
             Set(controller, "objectivePrefab", Resources.Load<ObjectiveIndicator>("UI/ObjectiveIndicator"));
             Set(controller, "objectivesDescriptionContainer", Ui("Objectives", owner.transform).transform);
             return controller;
@@ -189,7 +213,7 @@ namespace NotSoDead.Player
         /// <summary>
         /// The gameplay GUI, off until the units are sent: six deploy slots (SlotsDeployController), the line buttons and the cells' parent.
         /// </summary>
-        static GameObject GameplayGui(List<Line> lines, TutorialController tutorial, out SlotsDeployController deploy)
+        static GameObject GameplayGui(List<Line> lines, TutorialController tutorial, Canvas background, out SlotsDeployController deploy)
         {
             Canvas canvas = Canvas("GameplayGUI");
             canvas.gameObject.SetActive(false);
@@ -229,7 +253,7 @@ namespace NotSoDead.Player
             deploy.indicatorPrefab = Resources.Load<ClickThisIndicator>("UI/ClickThisIndicator");
             Set(deploy, "cellBtnPrefab", Resources.Load<CellButton>("UI/CellButton"));
             Set(deploy, "lineBtnsParent", lineBtnsParent);
-            Set(deploy, "cellBtnsParent", Ui("CellButtons", canvas.transform, false));
+            Set(deploy, "cellBtnsParent", Ui("CellButtons", background.transform, false));
             Set(deploy, "lineBtns", buttons);
             Set(deploy, "linesInGameplay", lineButtons);
             Set(deploy, "cellsBtns", new List<CellButton>());
@@ -238,6 +262,58 @@ namespace NotSoDead.Player
             Set(tutorial, "step2BtnMasks", lineMasks.ToArray());
             Set(tutorial, "lineButtons", buttons.ToArray());
             return canvas.gameObject;
+        }
+
+        /// <summary>
+        /// The level's progress on screen: the time left of a DESTROY_BEFORE_TIME objective (RemainingTimeController, which
+        /// hides its container until the enemies are loaded) and the progress indicators (counter and bar).
+        /// </summary>
+        static void ObjectivesGui(Canvas canvas, GameObjectivesController objectives)
+        {
+            RemainingTimeController time = At(Ui("RemainingTime", canvas.transform).transform, 0, 280).gameObject.AddComponent<RemainingTimeController>();
+            GameObject container = Img("RemainingTimeContainer", time.transform, "clock").gameObject;
+            Set(time, "remainingTimeContainer", container);
+            Set(time, "remainingTimeTxt", Label("RemainingTimeText", container.transform));
+            Set(time, "objectivesController", objectives);
+
+            ProgressIndicatorCounter counter = Img("ProgressCounter", canvas.transform, "counter_bg").gameObject.AddComponent<ProgressIndicatorCounter>();
+            Set(counter, "background", counter.GetComponent<Image>());
+            Set(counter, "amountTxt", Label("Amount", counter.transform));
+            Set(counter, "totalTxt", Label("Total", counter.transform));
+            objectives.progressIndicator = counter;
+            ProgressIndicatorBar bar = Img("ProgressBar", canvas.transform, "bar_bg").gameObject.AddComponent<ProgressIndicatorBar>();
+            Set(bar, "progress", Img("Progress", bar.transform, "bar"));
+        }
+
+        /// <summary>The boss powers bar: one power button whose click spends the power (usePower).</summary>
+        static void BossPowers(Transform parent)
+        {
+            BossPowersController powers = Ui("BossPowers", parent).AddComponent<BossPowersController>();
+            powers.container = Ui("Container", powers.transform);
+            Button button = Btn("BossPower1", powers.container.transform);
+            BossPowerButton power = button.gameObject.AddComponent<BossPowerButton>();
+            Listen(button.onClick, power, "usePower");
+            power.powerImage = button.GetComponent<Image>();
+            power.powerSprite = EngineDriver.Placeholder("boss_power");
+            power.emptySprite = EngineDriver.Placeholder("boss_power_empty");
+            power.powerImage.sprite = power.powerSprite;
+            powers.powerButtons = new List<BossPowerButton> { power };
+        }
+
+        /// <summary>
+        /// The in-game settings panel that Escape opens (GameManager.OpenSettingPanel): the options texts (SettingsController),
+        /// a resume button (Escape's own call) and the exit to the level selector.
+        /// </summary>
+        static GameObject SettingsPanel(Canvas canvas, GameManager gameManager)
+        {
+            GameObject go = Img("SettingsScreen", canvas.transform, "settings_panel", false).gameObject;
+            SettingsController settings = go.AddComponent<SettingsController>();
+            Set(settings, "optionsImg", Img("Options", go.transform));
+            Set(settings, "musicTxt", Label("MusicText", go.transform));
+            Set(settings, "soundTxt", Label("SoundText", go.transform));
+            Btn("Resume", go.transform, gameManager, "OnEscapePressed");
+            Btn("Exit", go.transform, gameManager, "ExitGame");
+            return go;
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ public class Entity : MonoBehaviour {
 	}
 	public string PrefabName {
 		get {
-			if (prefabName == string.Empty) {
+			if (string.IsNullOrEmpty (prefabName)) {
 				prefabName = this.name;
 			}
 			return prefabName;

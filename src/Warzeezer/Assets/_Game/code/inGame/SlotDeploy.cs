@@ -302,6 +302,7 @@ public class SlotDeploy : MonoBehaviour
 			thisEntity.CurrentLine = LineRef;
 			thisEntity.EntityDataRelated = zombieEntityData;
 			thisEntity.setLevel(UnitLevel);
+			NotificationCenterCS.DefaultCenter.PostNotification(this, "OnUnitDeployed", new System.Collections.Hashtable { { "EntityData", zombieEntityData } });
 
 			TutorialController.Instance.OnLineChosen();
 
