@@ -359,13 +359,17 @@ namespace UnityEngine.UI
         public DropdownEvent onValueChanged = new DropdownEvent();
         public List<string> options = new List<string>();
         public int m_Value;
+        public Text m_CaptionText;
+        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
         public int value
         {
             get { return m_Value; }
-            set { if (m_Value == value) return; m_Value = value; onValueChanged.Invoke(value); }
+            set { if (m_Value == value) return; m_Value = value; RefreshShownValue(); onValueChanged.Invoke(value); }
         }
-        public void ClearOptions() { options.Clear(); m_Value = 0; }
-        public void AddOptions(List<string> newOptions) { options.AddRange(newOptions); }
+        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
+        public void AddOptions(List<string> newOptions) { options.AddRange(newOptions); RefreshShownValue(); }
+        /// <summary>The caption shows the chosen option's text.</summary>
+        public void RefreshShownValue() { if (m_CaptionText != null) m_CaptionText.text = m_Value < options.Count ? options[m_Value] : ""; }
     }
 
     public class CanvasScaler : UIBehaviour { public float dynamicPixelsPerUnit = 1f; }

@@ -33,6 +33,7 @@ public class LevelReward : ICloneable
         {
             UnitLocks.getUnitLocks().unlock(unlockedUnit);
         }
+        unitsToAdd.ForEach(UnitsInventory.getUnitsInventory().addUnitsInmediately);
     }
 
     public object Clone()
