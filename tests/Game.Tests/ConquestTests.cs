@@ -20,8 +20,8 @@ namespace NotSoDead.Tests
             Do("wait 0.5");
             Assert.Equal(2, Count("PathDotAvailable(Clone)"));
             Assert.Equal(10, Count("PathDotUnavailable(Clone)"));
-            Do("hover Level 3Btn");
-            Assert.Equal("1", Active("Requirements/Container/UnitRequirement(Clone)/Level/Number").GetComponent<Text>().text);
+            Do("hover Level 2Btn");
+            Assert.Equal("2", Active("Requirements/Container/UnitRequirement(Clone)/Level/Number").GetComponent<Text>().text);
             Do("hover Level 1Btn");
             Assert.Null(Active("Requirements"));
 
