@@ -225,6 +225,7 @@ namespace NotSoDead.Player
             {
                 SlotDeploy slot = At(Object.Instantiate(prefab, slotsGo.transform), -7.5f, 3 - i * 1.2f);
                 slot.name = "SlotDeploy" + (i + 1);
+                slot.transform.localScale = Vector3.one / 80f;
                 Set(slot, "controller", deploy);
                 Set(slot, "lineCanvas", canvas);
                 slotMasks.Add(slot.transform.Find("SlotContainer/Background/TutorialMask").GetComponent<TutorialButtonMask>());
@@ -288,9 +289,10 @@ namespace NotSoDead.Player
         /// <summary>The boss powers bar: one power button whose click spends the power (usePower).</summary>
         static void BossPowers(Transform parent)
         {
-            BossPowersController powers = Ui("BossPowers", parent).AddComponent<BossPowersController>();
+            BossPowersController powers = At(Ui("BossPowers", parent).transform, 7.5f, -4.5f).gameObject.AddComponent<BossPowersController>();
             powers.container = Ui("Container", powers.transform);
             Button button = Btn("BossPower1", powers.container.transform);
+            button.GetComponent<RectTransform>().sizeDelta = Vector2.one;
             BossPowerButton power = button.gameObject.AddComponent<BossPowerButton>();
             Listen(button.onClick, power, "usePower");
             power.powerImage = button.GetComponent<Image>();

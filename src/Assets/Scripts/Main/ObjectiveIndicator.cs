@@ -140,7 +140,7 @@ public class ObjectiveIndicator : MonoBehaviour
                 objectiveText.text = lang.getString("Objective_KillMoreThan").Replace("@1", objective.Param1.ToString());
                 break;
             case ObjectiveType.DESTROY_ORDER:
-                objectiveText.text = lang.getString("Objective_DestroyInOrder") + objective.getOrderedTargetsAsText();
+                objectiveText.text = lang.getString("Objective_DestroyInOrder") + objective.getOrderedTargetsAsTextFromLevelLayout(LevelLoading.Instance.LevelSelected.LevelLayout);
                 break;
             case ObjectiveType.DESTROY_BEFORE_TIME:
                 Dictionary<string,int> dic = new Dictionary<string, int>();

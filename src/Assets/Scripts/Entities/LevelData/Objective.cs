@@ -265,6 +265,7 @@ public class Objective : IComparable{
 							currentList.Remove (enemyKilled);
 							if (currentList.Count == 0) {
 								param1CurrentValue++;
+								if (Passed) { SetFailed (false); }
 							}
 						}
 						break;
