@@ -118,8 +118,8 @@ public class Objective : IComparable{
 				failed = true;
 				NotificationCenterCS.DefaultCenter.PostNotification (null, "OnObjectiveFailed", notif);
 			} 
-		} else if (param1CurrentValue <= 0 && Type == ObjectiveType.DESTROY_BEFORE_TIME) {
-			param1CurrentValue++;
+		} else if (timeCurrentValue <= 0 && Type == ObjectiveType.DESTROY_BEFORE_TIME) {
+			timeCurrentValue++;
 			TimeEventsManager.Instance.RegisterEventCallback (Param1, BombCallback);
 		} else if (type == ObjectiveType.DONT_USE_SOME_ZOMBIES && !failed &&
 		          Entities.Exists (entity => entity.PrefabName == entityDeployed.EntityRelated.PrefabName)) {

@@ -1,0 +1,209 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static NotSoDead.Tests.World;
+
+namespace NotSoDead.Tests
+{
+    public class GameTests
+    {
+        /// <summary>A level started on a data folder whose first run is done, with these units sent ("Zombie", "Runner", ...).</summary>
+        static void Play(string level, params string[] units)
+        {
+            Fresh();
+            Do("wait 4", "tap", "wait 1");
+            PlayerPrefs.SetString("LevelSelected", level);
+            Restart("Game");
+            Do("wait 1");
+            Do(units.Select(u => "click Unit" + u).Concat(units.Length > 0 ? new[] { "click Go" } : new string[0]).ToArray());
+            Do("click HideObjectives", "wait 0.1");
+        }
+
+        static Entity Human(int line, int cell) { return Entity.findAllHumans().Single(h => h.CurrentLineNro == line && h.CurrentFloorTile.TileNumber == cell); }
+
+        /// <summary>The game's own damage call, until the entity dies (a shield takes the first hits).</summary>
+        static void Kill(Entity entity) { while (entity.isAlive()) entity.receiveDamage(100, 100, Element.NEUTRAL, null, null); }
+
+        static Objective Objective(ObjectiveType type) { return Find<GameObjectivesController>().objectives.Single(o => o.Type == type); }
+
+        static bool Active(string name) { return EngineDriver.FindActive(name) != null; }
+
+        static int Amount(string slot) { return int.Parse(EngineDriver.FindActive(slot + "/SlotContainer/AmountHolder/Amount").GetComponent<Text>().text); }
+
+        static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
+
+        [Fact]
+        public void Job9_ALineAHumanOrADragDeploysTheSelectedUnitAndAnIdleSlotGetsTheArrow()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            SlotsDeployController deploy = GameManager.Instance.SlotsController;
+            Assert.Equal("SlotDeploy1", deploy.Selected.name);
+            Do("click LineButton5", "mouse Soldier(Clone)#1", "drag SlotDeploy2 LineButton4");
+            var zombies = Entity.findAllZombies();
+            Assert.Equal(new[] { ("Zombie", 1), ("Runner", 4), ("Zombie", 5) }, zombies.Select(z => (z.PrefabName, z.CurrentLineNro)).OrderBy(z => z.Item2));
+            UnitImprovement level = GameProgress.getGameProgress().getUnitImprovementByLevel(Unit("Zombie"), GameProgress.getGameProgress().getUnitLevelNro(Unit("Zombie")));
+            Assert.Equal(level.Life, zombies.First().MaxHP);
+            Assert.Equal((2, 1, 3), (Amount("SlotDeploy1"), Amount("SlotDeploy2"), GameManager.Instance.UnitsDeployed));
+            Assert.Equal(4, UnitsInventory.getUnitsInventory().getUnitDetailFor(Unit("Zombie")).Quantity);
+
+            Do("click LineButton4", "wait 6");
+            Assert.True(Active("SlotDeploy1/IndicatorPoint/ClickThisIndicator(Clone)"));
+            Do("click LineButton3", "click LineButton3", "click LineButton3");
+            Assert.Equal(LanguageManager.Instance.GetLang().getString("Deploy_HaveToSelectUnit"), EngineDriver.FindActive("Message").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void Job11_AKilledHumanDropsItsResourceAndTheZombieItCarried()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Assert.True(Active("ZombieDropFlag(Clone)/Flag"));
+            ResourcesInventory resources = ResourcesInventory.getResourcesInventory();
+            Resource bones = Resources.Load<Resource>("GameResources/Bones");
+            int before = resources.getResourceAmount(bones);
+            Random.InitState(1);
+            Kill(Human(1, 9));
+            Kill(Human(4, 8));
+            Assert.False(Active("ZombieDropFlag(Clone)/Flag"));
+            Do("wait 3");
+            Assert.Equal(4, Amount("SlotDeploy2"));
+            Assert.True(resources.getResourceAmount(bones) > before);
+            Restart(null);
+            Persister.LoadGameData();
+            Assert.True(ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Bones")) > before);
+            Assert.Equal(4, UnitsInventory.getUnitsInventory().getUnitDetailFor(Unit("Runner")).Quantity);
+        }
+
+        [Fact]
+        public void Job12_AWonLevelGivesItsRewardBoxSavesItsProgressAndLeadsToTheNextLevel()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Do("click LineButton5", "wait 1");
+            Kill(Human(1, 9));
+            Assert.False(GameManager.Instance.IsFinished);
+            Random.InitState(1);
+            Kill(Human(3, 9));
+            Assert.True(GameManager.Instance.IsFinished);
+            Assert.Equal(150, Glug());
+            Do("wait 3");
+            Assert.False(Active("FinishedPanel"));
+            Do("mouse RewardBox(Clone)", "wait 4");
+            Assert.Equal("50", EngineDriver.FindActive("Prizes/ResourcePrize(Clone)/AmountContainer/Amount").GetComponent<Text>().text);
+            Assert.True(Active("FinishedPanel/Victory") && Active("FinishedPanel/NextLevel"));
+            Assert.All(new[] { "Star1/SmallStar", "Star2/BigStar", "Star3/BigStar" }, star => Assert.True(EngineDriver.FindActive(star).GetComponent<Toggle>().isOn));
+
+            Do("click NextLevel", "wait 1");
+            Assert.Equal("03", LevelLoading.Instance.LevelSelected.LevelNumber);
+            Restart(null);
+            Persister.LoadGameData();
+            LevelProgress progress = ConquestProgress.Instance.GetLevelProgress("Level02");
+            Assert.True(progress.ObjectivesDone == 4 && progress.FirstRewardClaimed && progress.BestTime > 1 && progress.MinUnitsUsed == 1);
+            Assert.False(ConquestProgress.Instance.GetLevelProgress("Level03").Locked);
+            Assert.Equal(150, Glug());
+        }
+
+        [Fact]
+        public void Job12_NoUnitsLeftIsADefeatAndRetryBringsBackTheSameUnits()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Do("click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5");
+            Entity.findAllZombies().ForEach(Kill);
+            Do("wait 2");
+            Assert.True(Active("FinishedPanel/Defeat") && !Active("FinishedPanel/Victory") && !Active("FinishedPanel/NextLevel"));
+            Do("click Retry", "wait 1");
+            Assert.Equal((4, 2), (Amount("Slot1"), Amount("Slot2")));
+            Do("click Go", "click LineButton5", "key Escape", "click SettingsScreen/Exit", "wait 1");
+            Assert.Equal("LevelSelector", EngineDriver.ActiveScene);
+        }
+
+        [Fact]
+        public void Job13_EscapePausesUnderTheSettingsPanelAndResumesTheToggleTriplesTheSpeed()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Do("click LineButton2", "key Escape");
+            Entity zombie = Entity.findAllZombies().Single();
+            Vector3 at = zombie.transform.position;
+            Do("wait 1");
+            Assert.Equal((0f, at), (Time.timeScale, zombie.transform.position));
+            Assert.True(Active("SettingsScreen") && Active("ScreenMask") && Active("GameMask"));
+            Assert.Equal(LanguageManager.Instance.GetLang().getString("SettingsPanel_Music"), EngineDriver.FindActive("SettingsScreen/MusicText").GetComponent<Text>().text);
+            Do("key Escape");
+            Assert.True(Time.timeScale == 1 && !Active("SettingsScreen") && !Active("ScreenMask") && !Active("GameMask"));
+
+            GameManager.Instance.SleepOnPositiveHit(Human(1, 9));
+            Assert.Equal(0.5f, Time.timeScale);
+            Do("wait 0.1", "click SpeedToggle");
+            Assert.Equal(3f, Time.timeScale);
+            GameManager.Instance.SleepOnPositiveHit(Human(1, 9));
+            Assert.Equal(3f, Time.timeScale);
+            Do("click SpeedToggle", "click BossPower1");
+            Assert.Equal(1f, Time.timeScale);
+            BossPowerButton power = Find<BossPowerButton>();
+            Assert.Equal(power.emptySprite, power.powerImage.sprite);
+        }
+
+        [Fact]
+        public void Level01_KillAllWinsOnlyWithTheLastHuman()
+        {
+            Play("Level01", "Zombie", "Zombie", "Zombie", "Zombie", "Zombie");
+            Do("click SlotDeploy1", "click LineButton1");
+            Entity[] humans = Entity.findAllHumans().ToArray();
+            Kill(humans[0]);
+            Kill(humans[1]);
+            Assert.False(GameManager.Instance.IsFinished);
+            Kill(humans[2]);
+            Do("wait 2");
+            Assert.True(Active("FinishedPanel/Victory"));
+        }
+
+        [Fact]
+        public void Level02_TheTimerAndAForbiddenZombieLoseTheLevelKillingAMarkedHumanOnlyLosesItsStar()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Do("click LineButton5");
+            Assert.True(Objective(ObjectiveType.DONT_USE_SOME_ZOMBIES).Passed);
+            Kill(Human(2, 8));
+            Assert.False(Objective(ObjectiveType.DONT_KILL_SOME_ENEMIES).Passed);
+            Do("wait 0.1", "click SpeedToggle", "wait 29");
+            Assert.False(GameManager.Instance.IsFinished);
+            Do("wait 1.5");
+            Assert.True(GameManager.Instance.IsFinished && Objective(ObjectiveType.DESTROY_BEFORE_TIME).Progress == 0);
+
+            Restart(null);
+            UnitLocks.getUnitLocks().unlock(Unit("Brute"));
+            UnitsInventory.getUnitsInventory().addUnitsInmediately(new UnitDetail(Unit("Brute"), 1));
+            EngineDriver.LoadScene("Game");
+            Do("wait 1", "click UnitBrute", "click UnitZombie", "click UnitZombie", "click UnitZombie", "click Go", "click LineButton5");
+            Assert.False(Objective(ObjectiveType.DONT_USE_SOME_ZOMBIES).Passed);
+            Assert.True(GameManager.Instance.IsFinished);
+        }
+
+        [Fact]
+        public void Level03_TheKillOrderTheKillCountAndTheDeployLimitDecide()
+        {
+            Play("Level03");
+            Assert.True(Objective(ObjectiveType.ZOMBIE_COMBINATION).Passed);
+            Do("click LineButton1");
+            Kill(Human(3, 9));
+            Assert.False(Objective(ObjectiveType.DESTROY_ORDER).Passed);
+            Assert.True(GameManager.Instance.IsFinished);
+
+            Play("Level03");
+            Do("click LineButton1");
+            new[] { Human(2, 8), Human(4, 8), Human(3, 9) }.ToList().ForEach(Kill);
+            Assert.True(Objective(ObjectiveType.DESTROY_ORDER).Passed && !Objective(ObjectiveType.KILL_MORE_THAN).Passed);
+            Assert.False(GameManager.Instance.IsFinished);
+            Kill(Human(1, 9));
+            Assert.True(GameManager.Instance.IsFinished);
+
+            Play("Level03");
+            Do(Enumerable.Repeat("click LineButton1", 7).ToArray());
+            Assert.False(GameManager.Instance.IsFinished);
+            Do("click LineButton1");
+            Assert.False(Objective(ObjectiveType.ZOMBIE_DEPLOYED).Passed);
+            Assert.True(GameManager.Instance.IsFinished);
+        }
+
+        static int Glug() { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Glug")); }
+    }
+}
