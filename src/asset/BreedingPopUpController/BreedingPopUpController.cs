@@ -114,6 +114,7 @@ public class BreedingPopUpController : MonoBehaviour, LanguageManager.ILanguageC
 		GUIUtils.changeSpriteKeepingProportions(icon, entityRelated.Icon.IconIdle);
 
 		UnitDetail unitDetail = unitsInventory.getUnitDetailFor(entityData);
+		MaxNro = GameProgress.getGameProgress().calcBreedingLimit();
 		BuiltNro = unitDetail != null ? unitDetail.Quantity : 0;
 		UnitImprovement unitImpr = School.Instance.getCurrentUnitImprovementByEntity(entityData);
 

@@ -85,7 +85,7 @@ public class SlotBuildingController2 : MonoBehaviour, UnitSuscriptor.IUnitCreati
             if (slot.EntityRelated == unitStarted.EntityDataRelated)
             {
                 slotIncremented = true;
-                slot.BuildingNro++;
+                slot.BuildingNro += unitStarted.Amount;
                 slot.TimeLeft = unitStarted.calcLeftTime();
                 break;
             }

@@ -54,6 +54,7 @@ public class ResourcesInventory : ScriptableObject {
         }
         if (resourceDetail != null) {
             resourceDetail.Quantity += amount;
+            ResourceSuscriptor.Instance.postNotification(resourceDetail);
         }
         else {
             ResourcesDetails.Add(new ResourceDetail(resourceRelated, amount));

@@ -51,7 +51,8 @@ public class UnitsInventory : ScriptableObject {
     public void cancelBuild(EntityData entityData, int buildingNro) {
         UnitCreation unitCreation = unitsBeingCreated.Find(obj => obj.EntityDataRelated == entityData && obj.Amount == buildingNro);
         if (unitCreation == null) {
-            unitCreation = unitsBeingCreated.Find(obj => obj.EntityDataRelated == entityData);
+            // The slot holds every batch of this unit started while the menu was open (SlotBuildingController2.OnUnitCreationStarted adds them up)
+            unitsBeingCreated.RemoveAll(obj => obj.EntityDataRelated == entityData);
         }
         unitsBeingCreated.Remove(unitCreation);
         Persister.SaveUnitsInventory();
