@@ -68,12 +68,13 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void CancellingASlotRefundsWhatItsBatchesCostAndDropsThemAll()
+        public void ASlotHoldsEveryBatchOfItsUnitAndCancellingItRefundsWhatTheyCost()
         {
             Fresh("MainMenu");
             Do("wait 1", "click BreedingBtn", "wait 1", "click Zombie/BuildBtn", "click MinusBtn", "click MinusBtn", "click BreedBtn",
-               "click Zombie/BuildBtn", "click BreedBtn");
+               "click Zombie/BuildBtn", "click BreedBtn", "click BackBtn", "wait 1", "click BreedingBtn", "wait 1");
             Assert.Equal(("4", 60), (Text("Slot1/Amount/Building"), Glug()));
+            Assert.True(EngineDriver.FindActive("Slot2").GetComponent<SlotBuildingUnit2>().IsEmpty());
             Do("click Slot1/CancelBtn");
             Assert.Equal((100, "100"), (Glug(), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
             Assert.Empty(UnitsInventory.getUnitsInventory().UnitsBeingCreated);

@@ -40,6 +40,8 @@ public class SlotBuildingController2 : MonoBehaviour, UnitSuscriptor.IUnitCreati
             else
             {
                 // Creación unidades en curso -> Actualizar popups de creación
+                SlotBuildingUnit2 same = slots.GetRange(0, i).Find(s => s.EntityRelated == entityData);
+                if (same != null) { same.BuildingNro += unit.Amount; same.TimeLeft = timeLeft; continue; }
                 SlotBuildingUnit2 slot = slots[i];
 
                 // EntityData already exists or is empty, refill slot!
