@@ -176,5 +176,8 @@ public class UnitImprovement : Improvement {
     }
 
     public override void reset() {
+        Cost.InProgress = false;
+        Progress = 0;
+        Persister.SaveSchoolData();
     }
 }
