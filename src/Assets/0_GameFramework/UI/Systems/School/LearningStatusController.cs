@@ -319,7 +319,7 @@ public class LearningStatusController : MonoBehaviour, ImprovementSuscriptor.IUn
 		MasterMenuController.Instance.InfoController.Open(this.EntityRelated);
     }
 
-    public void OnUnitSelected(EntityData unitSelected) { }
+    public void OnUnitSelected(EntityData unitSelected) { if (unitSelected == EntityRelated) UpdateData(); }
 
     public void OnUnitLeveledUp(EntityData unitLeveledUp)
     {
