@@ -276,7 +276,11 @@ public class SchoolPopUpController : MonoBehaviour, LanguageManager.ILanguageCha
                 }
                 else
                 {
+                    resourceDetail = this.nextImprovement.Cost.ResourceDetails.Find(obj => obj.Resource == resourceRelated);
+                    resource.Required = (resourceDetail != null) ? resourceDetail.Quantity : 0;
+                    resource.Balance = this.resourcesInventory.getResourceAmount(resourceRelated);
                     resource.gameObject.SetActive(true);
+                    canStudy &= resource.Balance >= resource.Required;
                 }
             }
         }
