@@ -54,7 +54,7 @@ public class WorkshopImprovementController : MonoBehaviour, ImprovementSuscripto
 		currentImprovement = School.Instance.getCurrentGeneralImprovementByType(type);
 		nextImprovement = School.Instance.getNextGeneralImprovementByType(type);
 
-		updateBtn.interactable = nextImprovement != null;
+		updateBtn.interactable = nextImprovement != null && !nextImprovement.isInProgress();
 		if (type == GeneralImprovementType.Autoloot)
 		{
 			LevelContainer.SetActive(false);
@@ -125,11 +125,13 @@ public class WorkshopImprovementController : MonoBehaviour, ImprovementSuscripto
 	#region ImprovementSuscriptor methods implementation
 	public void OnImprovementSelected(GeneralImprovementType improvementSelected)
 	{
+		UpdateData();
 	}
 
 	public void OnImprovementLeveledUp(GeneralImprovementType improvementLeveledUp)
 	{
 		UpdateData();
+		UpdateText();
 	}
 
 	public bool exists()
