@@ -1,0 +1,96 @@
+using System;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static NotSoDead.Tests.World;
+
+namespace NotSoDead.Tests
+{
+    /// <summary>School (job 14) and workshop (job 15) of the main menu. Their timers use the real clock: these tests sleep.</summary>
+    public class SchoolTests
+    {
+        static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
+        static int Amount(string resource) { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/" + resource)); }
+        static string Shown(string name) { return EngineDriver.FindActive(name).GetComponent<Text>().text; }
+        static string Say(string key) { return LanguageManager.Instance.GetLang().getString(key); }
+        static bool Interactable(string name) { return EngineDriver.FindActive(name).GetComponent<Button>().interactable; }
+        static void SleepFor(Improvement improvement) { Thread.Sleep(TimeSpan.FromSeconds(improvement.TimeLeft + 0.2)); }
+
+        [Fact]
+        public void StudyingZombieLevel2RunsThroughARestartAndLevelsUp()
+        {
+            Fresh("MainMenu");
+            Do("click SchoolBtn");
+            Assert.Equal(Say("School_Status_Locked"), Shown("Brute/Status/StatusTxt"));
+            Do("click Zombie/Neutral", "click StudyBtn");
+            Assert.Equal((80, 18), (Amount("Glug"), Amount("Bones")));
+            Assert.Equal(Say("School_Status_Learning"), Shown("Zombie/Status/StatusTxt"));
+            Assert.NotNull(EngineDriver.FindActive("Zombie/CancelBtn"));
+
+            Restart("MainMenu");
+            Do("click SchoolBtn");
+            Assert.Equal(Say("School_Status_Learning"), Shown("Zombie/Status/StatusTxt"));
+            SleepFor(School.Instance.getUnitImprovementByEntityAndLevel(Unit("Zombie"), 2));
+            Do("wait 1");
+            Assert.Equal(("Lv: 2", Say("School_Status_Idle")), (Shown("Zombie/Level"), Shown("Zombie/Status/StatusTxt")));
+
+            Restart("MainMenu");
+            Do("click SchoolBtn");
+            Assert.Equal("Lv: 2", Shown("Zombie/Level"));
+            Assert.Equal(80, Amount("Glug"));
+        }
+
+        [Fact]
+        public void CancellingAStudyStopsItAndAStartAgainFindsItStopped()
+        {
+            Fresh("MainMenu");
+            Do("click SchoolBtn", "click Runner/Neutral", "click StudyBtn", "click Runner/CancelBtn");
+            Assert.Equal(Say("School_Status_Idle"), Shown("Runner/Status/StatusTxt"));
+            Assert.Null(EngineDriver.FindActive("Runner/CancelBtn"));
+
+            Restart("MainMenu");
+            UnitImprovement study = School.Instance.getUnitImprovementByEntityAndLevel(Unit("Runner"), 2);
+            Assert.False(study.isInProgress());
+            Assert.Equal(0f, study.Progress);
+        }
+
+        [Fact]
+        public void TooFewResourcesRefuseAStudyAndAPurchase()
+        {
+            Fresh("MainMenu");
+            ResourcesInventory.getResourcesInventory().addResource(Resources.Load<Resource>("GameResources/Glug"), -90);
+            Do("click SchoolBtn", "click Zombie/Neutral");
+            Assert.Equal(("20", "10"), (Shown("SchoolPopup/Resources/Glug/Required"), Shown("SchoolPopup/Resources/Glug/Balance")));
+            Assert.False(Interactable("StudyBtn"));
+            Do("click StudyBtn", "click SchoolMenu/BackBtn", "click WorkshopBtn", "click Autoloot/UpdateBtn");
+            Assert.False(Interactable("BuyBtn"));
+            Do("click BuyBtn");
+            Assert.Equal(10, Amount("Glug"));
+            Assert.Empty(School.Instance.getUnitImprovementsInProgress());
+            Assert.Empty(School.Instance.getGeneralImprovementsInProgress());
+        }
+
+        [Fact]
+        public void BoughtWorkshopImprovementsCompleteAndTheirLimitsApply()
+        {
+            Fresh("MainMenu");
+            ResourcesInventory.getResourcesInventory().addResource(Resources.Load<Resource>("GameResources/Glug"), 100);
+            GameProgress progress = GameProgress.getGameProgress();
+            Assert.Equal((2, 4, 20, 8, 20, false), (progress.calcBreedingSlotAmount(), progress.calcDeploySlotAmount(), progress.calcUnitLimit(),
+                progress.calcUnitInGameLimit(), progress.calcDropPercentage(), progress.hasAutoLoot()));
+            Do("click WorkshopBtn");
+            foreach (string type in new[] { "SlotAmountBreeding", "SlotAmountDeploy", "UnitLimitLevel", "UnitInGameLimitLevel", "ResourcesDropLevel", "Autoloot" })
+                Do("click " + type + "/UpdateBtn", "click BuyBtn");
+            Assert.Equal((20, 4), (Amount("Glug"), Amount("Brains")));
+            Assert.False(Interactable("SlotAmountBreeding/UpdateBtn"));
+
+            SleepFor(School.Instance.getGeneralImprovementByTypeAndLevel(GeneralImprovementType.Autoloot, 1));
+            Do("wait 10");
+            Assert.Equal((3, 6, 30, 12, 40, true), (progress.calcBreedingSlotAmount(), progress.calcDeploySlotAmount(), progress.calcUnitLimit(),
+                progress.calcUnitInGameLimit(), progress.calcDropPercentage(), progress.hasAutoLoot()));
+            Assert.Equal(("+1", Say("Slot_Breed_description").Replace("@1", "3")), (Shown("SlotAmountBreeding/ExtraValue"), Shown("SlotAmountBreeding/Description")));
+            Assert.False(Interactable("SlotAmountBreeding/UpdateBtn"));
+        }
+    }
+}
