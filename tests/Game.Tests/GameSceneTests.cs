@@ -30,7 +30,7 @@ namespace NotSoDead.Tests
 
         static Dictionary<(int, int), Entity> Humans()
         {
-            return Entity.findAllHumans().ToDictionary(e => (e.CurrentLineNro, e.CurrentFloorTile.TileNumber));
+            return Entity.findAllHumans().Where(e => e.IsTargetable).ToDictionary(e => (e.CurrentLineNro, e.CurrentFloorTile.TileNumber));
         }
 
         [Fact]
