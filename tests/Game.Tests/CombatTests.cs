@@ -44,6 +44,7 @@ namespace NotSoDead.Tests
             Entity first = Zombie("Zombie3_1");
             Assert.Equal(7, first.CurrentFloorTile.TileNumber);
             Assert.True(soldier.HP < 20 && first.HP < 15);
+            Assert.Contains(GameManager.Instance.HealthBarsContainer.GetComponentsInChildren<Slider>(), bar => bar.value == soldier.HP / 20f);
             Do("wait 12");
             Assert.True(soldier.isDead() && first.isDead());
             Assert.Equal(1f / 3, Find<GameObjectivesController>().Progress, 3);
