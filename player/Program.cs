@@ -98,7 +98,7 @@ namespace NotSoDead.Player
             var repeated = EngineDriver.Hierarchy().Where(o => o.activeInHierarchy).GroupBy(o => o.name).Where(g => g.Count() > 1).ToDictionary(g => g.Key, g => g.ToList());
             Func<GameObject, string> name = o => repeated.TryGetValue(o.name, out var same) ? o.name + "#" + (same.IndexOf(o) + 1) : o.name;
             foreach (Entity e in UnityEngine.Object.FindObjectsOfType<Entity>().OrderBy(e => e.CurrentLineNro))
-                Console.WriteLine("  entity " + name(e.gameObject) + " line " + e.CurrentLineNro + " cell " + (e.CurrentFloorTile != null ? e.CurrentFloorTile.TileNumber : 0) + " HP " + e.HP + (e.IsEnemy ? " (human)" : " (zombie)"));
+                Console.WriteLine("  entity " + name(e.gameObject) + " line " + e.CurrentLineNro + " cell " + (e.CurrentFloorTile != null ? e.CurrentFloorTile.TileNumber : 0) + " HP " + e.HP + (e.IsEnemy ? " (human)" : " (zombie)") + (e.StateEffect != null ? " " + e.StateEffect.State.name : ""));
         }
     }
 }
