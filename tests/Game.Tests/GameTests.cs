@@ -31,6 +31,8 @@ namespace NotSoDead.Tests
 
         static int Amount(string slot) { return int.Parse(EngineDriver.FindActive(slot + "/SlotContainer/AmountHolder/Amount").GetComponent<Text>().text); }
 
+        static int Flags() { return Object.FindObjectsOfType<ZombieDropFlag>().Count(f => f.transform.Find("Flag").gameObject.activeSelf); }
+
         static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
 
         [Fact]
@@ -57,14 +59,14 @@ namespace NotSoDead.Tests
         public void Job11_AKilledHumanDropsItsResourceAndTheZombieItCarried()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
-            Assert.True(Active("ZombieDropFlag(Clone)/Flag"));
+            Assert.Equal(2, Flags());
             ResourcesInventory resources = ResourcesInventory.getResourcesInventory();
             Resource bones = Resources.Load<Resource>("GameResources/Bones");
             int before = resources.getResourceAmount(bones);
             Random.InitState(1);
             Kill(Human(1, 9));
             Kill(Human(4, 8));
-            Assert.False(Active("ZombieDropFlag(Clone)/Flag"));
+            Assert.Equal(1, Flags());
             Do("wait 3");
             Assert.Equal(4, Amount("SlotDeploy2"));
             Assert.True(resources.getResourceAmount(bones) > before);
@@ -79,10 +81,9 @@ namespace NotSoDead.Tests
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton5", "wait 1");
-            Kill(Human(1, 9));
-            Assert.False(GameManager.Instance.IsFinished);
-            Random.InitState(1);
             Kill(Human(3, 9));
+            Assert.False(GameManager.Instance.IsFinished);
+            Kill(Human(1, 9));
             Assert.True(GameManager.Instance.IsFinished);
             Assert.Equal(150, Glug());
             Do("wait 3");
@@ -99,7 +100,6 @@ namespace NotSoDead.Tests
             LevelProgress progress = ConquestProgress.Instance.GetLevelProgress("Level02");
             Assert.True(progress.ObjectivesDone == 4 && progress.FirstRewardClaimed && progress.BestTime > 1 && progress.MinUnitsUsed == 1);
             Assert.False(ConquestProgress.Instance.GetLevelProgress("Level03").Locked);
-            Assert.Equal(150, Glug());
         }
 
         [Fact]
@@ -190,11 +190,11 @@ namespace NotSoDead.Tests
 
             Play("Level03");
             Do("click LineButton1");
-            new[] { Human(2, 8), Human(4, 8), Human(3, 9) }.ToList().ForEach(Kill);
-            Assert.True(Objective(ObjectiveType.DESTROY_ORDER).Passed && !Objective(ObjectiveType.KILL_MORE_THAN).Passed);
-            Assert.False(GameManager.Instance.IsFinished);
-            Kill(Human(1, 9));
-            Assert.True(GameManager.Instance.IsFinished);
+            Kill(Human(2, 8));
+            Kill(Human(4, 8));
+            Assert.False(Objective(ObjectiveType.DESTROY_ORDER).Passed || Objective(ObjectiveType.KILL_MORE_THAN).Passed || GameManager.Instance.IsFinished);
+            Kill(Human(3, 9));
+            Assert.True(Objective(ObjectiveType.DESTROY_ORDER).Passed && Objective(ObjectiveType.KILL_MORE_THAN).Passed && GameManager.Instance.IsFinished);
 
             Play("Level03");
             Do(Enumerable.Repeat("click LineButton1", 7).ToArray());

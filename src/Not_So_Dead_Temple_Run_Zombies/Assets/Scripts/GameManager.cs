@@ -401,7 +401,7 @@ public class GameManager : MonoBehaviour {
 		if (store) {
 			foreach (Entity zombie in zombies) {
 				NotificationCenterCS.DefaultCenter.PostNotification (zombie, "OnEndPointReached");
-				Destroy (zombie.gameObject);
+				zombie.entityEnd ();
 			}
 		} else {
 			foreach (Entity zombie in zombies) {
