@@ -53,6 +53,7 @@ namespace NotSoDead.Tests
             Assert.True(Active("SlotDeploy1/IndicatorPoint/ClickThisIndicator(Clone)"));
             Do("click LineButton3", "click LineButton3", "click LineButton3");
             Assert.Equal(LanguageManager.Instance.GetLang().getString("Deploy_HaveToSelectUnit"), EngineDriver.FindActive("Message").GetComponent<Text>().text);
+            Assert.Empty(EngineDriver.Errors);
         }
 
         [Fact]
@@ -70,6 +71,7 @@ namespace NotSoDead.Tests
             Do("wait 3");
             Assert.Equal(4, Amount("SlotDeploy2"));
             Assert.True(resources.getResourceAmount(bones) > before);
+            Assert.Empty(EngineDriver.Errors);
             Restart(null);
             Persister.LoadGameData();
             Assert.True(ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Bones")) > before);
@@ -95,6 +97,7 @@ namespace NotSoDead.Tests
 
             Do("click NextLevel", "wait 1");
             Assert.Equal("03", LevelLoading.Instance.LevelSelected.LevelNumber);
+            Assert.Empty(EngineDriver.Errors);
             Restart(null);
             Persister.LoadGameData();
             LevelProgress progress = ConquestProgress.Instance.GetLevelProgress("Level02");
@@ -114,6 +117,7 @@ namespace NotSoDead.Tests
             Assert.Equal((4, 2), (Amount("Slot1"), Amount("Slot2")));
             Do("click Go", "click LineButton5", "key Escape", "click SettingsScreen/Exit", "wait 1");
             Assert.Equal("LevelSelector", EngineDriver.ActiveScene);
+            Assert.Empty(EngineDriver.Errors);
         }
 
         [Fact]
@@ -140,6 +144,7 @@ namespace NotSoDead.Tests
             Assert.Equal(1f, Time.timeScale);
             BossPowerButton power = Find<BossPowerButton>();
             Assert.Equal(power.emptySprite, power.powerImage.sprite);
+            Assert.Empty(EngineDriver.Errors);
         }
 
         [Fact]
@@ -154,6 +159,7 @@ namespace NotSoDead.Tests
             Kill(humans[2]);
             Do("wait 2");
             Assert.True(Active("FinishedPanel/Victory"));
+            Assert.Empty(EngineDriver.Errors);
         }
 
         [Fact]
@@ -176,6 +182,7 @@ namespace NotSoDead.Tests
             Do("wait 1", "click UnitBrute", "click UnitZombie", "click UnitZombie", "click UnitZombie", "click Go", "click LineButton5");
             Assert.False(Objective(ObjectiveType.DONT_USE_SOME_ZOMBIES).Passed);
             Assert.True(GameManager.Instance.IsFinished);
+            Assert.Empty(EngineDriver.Errors);
         }
 
         [Fact]
@@ -202,6 +209,7 @@ namespace NotSoDead.Tests
             Do("click LineButton1");
             Assert.False(Objective(ObjectiveType.ZOMBIE_DEPLOYED).Passed);
             Assert.True(GameManager.Instance.IsFinished);
+            Assert.Empty(EngineDriver.Errors);
         }
 
         static int Glug() { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Glug")); }
