@@ -35,6 +35,8 @@ namespace NotSoDead.Tests
 
         static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
 
+        static int Glug() { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Glug")); }
+
         [Fact]
         public void Job9_ALineAHumanOrADragDeploysTheSelectedUnitAndAnIdleSlotGetsTheArrow()
         {
@@ -51,7 +53,7 @@ namespace NotSoDead.Tests
 
             Do("click LineButton4", "wait 6");
             Assert.True(Active("SlotDeploy1/IndicatorPoint/ClickThisIndicator(Clone)"));
-            Do("click LineButton3", "click LineButton3", "click LineButton3");
+            Do("click LineButton3");
             Assert.Equal(LanguageManager.Instance.GetLang().getString("Deploy_HaveToSelectUnit"), EngineDriver.FindActive("Message").GetComponent<Text>().text);
             Assert.Empty(EngineDriver.Errors);
         }
@@ -212,6 +214,5 @@ namespace NotSoDead.Tests
             Assert.Empty(EngineDriver.Errors);
         }
 
-        static int Glug() { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Glug")); }
     }
 }
