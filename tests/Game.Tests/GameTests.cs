@@ -213,6 +213,5 @@ namespace NotSoDead.Tests
             Assert.True(GameManager.Instance.IsFinished);
             Assert.Empty(EngineDriver.Errors);
         }
-
     }
 }
