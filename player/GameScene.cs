@@ -275,7 +275,7 @@ namespace NotSoDead.Player
             SlotUnitCreatedDraggable unitPrefab = Resources.Load<SlotUnitCreatedDraggable>("UI/SlotUnitCreated");
             var unitSlots = new List<SlotUnitCreatedDraggable>();
             var kinds = new List<UnitsToSendController.UnitKindSet>();
-            string[] names = { "Zombie", "Runner", "Brute" };
+            string[] names = { "Zombie", "Runner", "Brute", "Jumper", "Skipper", "Spitter" };
             for (int i = 0; i < names.Length; i++)
             {
                 EntityData entity = Resources.Load<EntityData>("Units/" + names[i]);

@@ -48,13 +48,21 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
     }
 
-    /// <summary>One animation event of a clip: after <c>time</c> seconds of the trigger's or state's clip, <c>function</c> is sent.</summary>
+    /// <summary>
+    /// One animation event of a clip: after <c>time</c> seconds of the trigger's or state's clip, <c>function</c> is sent.
+    /// With <c>parameter</c> the clip is the one that integer parameter picks: it plays when the parameter equals <c>value</c>
+    /// as the trigger fires. With <c>loop</c> (the clip's length) the clip loops, sending the event each cycle while its
+    /// state lasts: the default state ("Entry") always, a bool's state while the bool is true.
+    /// </summary>
     [Serializable]
     public class AnimatorEvent
     {
         public string trigger = "Entry";
         public float time;
         public string function;
+        public string parameter;
+        public int value;
+        public float loop;
     }
 
     public class Animator : Behaviour
@@ -63,18 +71,26 @@ namespace UnityEngine
         /// <summary>The clips' function calls: trigger or state name ("Entry" = the default state) -> time, function.</summary>
         public List<AnimatorEvent> events = new List<AnimatorEvent>();
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        [NonSerialized] readonly List<(float left, string function)> pending = new List<(float, string)>();
+        [NonSerialized] readonly List<(float left, AnimatorEvent e)> pending = new List<(float, AnimatorEvent)>();
         [NonSerialized] bool entered;
         [NonSerialized] int stateHash;
 
         public static int StringToHash(string name) { return name.GetHashCode(); }
-        void Schedule(string key)
+        void Schedule(string key, bool loops = true)
         {
-            foreach (AnimatorEvent e in events.Where(e => e.trigger == key)) pending.Add((e.time, e.function));
+            foreach (AnimatorEvent e in events.Where(e => e.trigger == key && (e.loop <= 0f || loops)))
+                if (string.IsNullOrEmpty(e.parameter) || GetInteger(e.parameter) == e.value) pending.Add((e.time, e));
         }
+        bool Lasts(AnimatorEvent e) { return e.trigger == "Entry" || GetBool(e.trigger); }
         public void SetTrigger(string name) { parameters[name] = true; Schedule(name); }
         public void ResetTrigger(string name) { parameters.Remove(name); }
-        public void SetBool(string name, bool value) { parameters[name] = value; if (value) Schedule(name); }
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            parameters[name] = value;
+            if (value) Schedule(name, !was);
+            else pending.RemoveAll(p => p.e.loop > 0f && p.e.trigger == name);
+        }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
@@ -85,7 +101,7 @@ namespace UnityEngine
         {
             stateHash = stateNameHash;
             pending.Clear();
-            foreach (AnimatorEvent e in events.Where(e => StringToHash(e.trigger) == stateNameHash)) pending.Add((e.time, e.function));
+            foreach (string key in events.Select(e => e.trigger).Distinct().Where(k => StringToHash(k) == stateNameHash).ToList()) Schedule(key);
         }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { fullPathHash = stateHash }; }
 
@@ -103,11 +119,12 @@ namespace UnityEngine
             if (!entered) { entered = true; stateHash = StringToHash("Entry"); Schedule("Entry"); }
             for (int i = 0; i < pending.Count; i++)
             {
-                var (left, function) = pending[i];
+                var (left, e) = pending[i];
                 left -= Time.deltaTime * speed;
-                if (left > 0f) { pending[i] = (left, function); continue; }
-                pending.RemoveAt(i--);
-                if (!Engine.SendToScripts(gameObject, function)) Debug.LogError("AnimationEvent '" + function + "' has no receiver!");
+                if (left > 0f) { pending[i] = (left, e); continue; }
+                if (e.loop > 0f && Lasts(e)) pending[i] = (left + e.loop, e);
+                else pending.RemoveAt(i--);
+                if (!Engine.SendToScripts(gameObject, e.function)) Debug.LogError("AnimationEvent '" + e.function + "' has no receiver!");
                 if (destroyed || !gameObject.activeInHierarchy) return;
             }
         }
