@@ -201,23 +201,24 @@ namespace DG.Tweening
         public static bool IsActive(this Tween t) { return t.active; }
     }
 
+    /// <summary>The shortcuts; one that moves a single axis sets only that axis, leaving the others as they are (DOTween's axis constraint).</summary>
     public static class ShortcutExtensions
     {
         static Vector3 Y(Vector3 v, float y) { v.y = y; return v; }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         { return DOTween.Vector(target, () => target.position, v => target.position = v, endValue, duration); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        { return DOTween.Vector(target, () => target.position, v => target.position = v, new Vector3(endValue, 0, 0), duration, (s, e) => new Vector3(e.x, s.y, s.z)); }
+        { return DOTween.Vector(target, () => target.position, v => target.position = new Vector3(v.x, target.position.y, target.position.z), new Vector3(endValue, 0, 0), duration, (s, e) => new Vector3(e.x, s.y, s.z)); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-        { return DOTween.Vector(target, () => target.position, v => target.position = v, new Vector3(0, endValue, 0), duration, (s, e) => new Vector3(s.x, e.y, s.z)); }
+        { return DOTween.Vector(target, () => target.position, v => target.position = new Vector3(target.position.x, v.y, target.position.z), new Vector3(0, endValue, 0), duration, (s, e) => new Vector3(s.x, e.y, s.z)); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-        { return DOTween.Vector(target, () => target.position, v => target.position = v, new Vector3(0, 0, endValue), duration, (s, e) => new Vector3(s.x, s.y, e.z)); }
+        { return DOTween.Vector(target, () => target.position, v => target.position = new Vector3(target.position.x, target.position.y, v.z), new Vector3(0, 0, endValue), duration, (s, e) => new Vector3(s.x, s.y, e.z)); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         { return DOTween.Vector(target, () => target.localPosition, v => target.localPosition = v, endValue, duration); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        { return DOTween.Vector(target, () => target.localPosition, v => target.localPosition = v, new Vector3(endValue, 0, 0), duration, (s, e) => new Vector3(e.x, s.y, s.z)); }
+        { return DOTween.Vector(target, () => target.localPosition, v => target.localPosition = new Vector3(v.x, target.localPosition.y, target.localPosition.z), new Vector3(endValue, 0, 0), duration, (s, e) => new Vector3(e.x, s.y, s.z)); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-        { return DOTween.Vector(target, () => target.localPosition, v => target.localPosition = v, new Vector3(0, endValue, 0), duration, (s, e) => new Vector3(s.x, e.y, s.z)); }
+        { return DOTween.Vector(target, () => target.localPosition, v => target.localPosition = new Vector3(target.localPosition.x, v.y, target.localPosition.z), new Vector3(0, endValue, 0), duration, (s, e) => new Vector3(s.x, e.y, s.z)); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, Vector3 endValue, float duration)
         { return DOTween.Vector(target, () => target.localScale, v => target.localScale = v, endValue, duration); }
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, float endValue, float duration)

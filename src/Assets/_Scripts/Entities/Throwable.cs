@@ -255,8 +255,8 @@ public class Throwable : Entity, IPoolUser
                 {
                     if (enemyInRangeOfAttack != null)
                     {
-                        damage = Mathf.Max(1, AttacksParameters.CalcDamage(AttackConfig, enemyInRange));
-                        enemyInRange.receiveDamage(damage, AttackConfig.Damage, AttackConfig.Element, AttacksParameters.CalcStatus(AttackConfig, enemyInRange), this.gameObject, this.AttackConfig.SmashOnAttack, (Controller != null) ? Controller.AttackHitPrefab : null, AttackConfig.AttackEvent);
+                        damage = Mathf.Max(1, AttacksParameters.CalcDamage(AttackConfig, enemyInRangeOfAttack));
+                        enemyInRangeOfAttack.receiveDamage(damage, AttackConfig.Damage, AttackConfig.Element, AttacksParameters.CalcStatus(AttackConfig, enemyInRangeOfAttack), this.gameObject, this.AttackConfig.SmashOnAttack, (Controller != null) ? Controller.AttackHitPrefab : null, AttackConfig.AttackEvent);
                     }
                 }
                 else

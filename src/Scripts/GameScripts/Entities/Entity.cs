@@ -859,8 +859,8 @@ public class Entity : MonoBehaviour {
 		int b;
 		if (SingleEnemy) {
 			if (enemyInRangeOfAttack != null) {
-				b = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemyInRange));
-				enemyInRange.receiveDamage (b, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, enemyInRange),base.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
+				b = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemyInRangeOfAttack));
+				enemyInRangeOfAttack.receiveDamage (b, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, enemyInRangeOfAttack),base.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
 			}
 		} else {
 			StateData stateApplied;
