@@ -67,6 +67,7 @@ public class ExploderController : EntityController , IPoolUser {
 				poolingParticle.Invoke("Restore",5);
 			}else {
 				e.CurrentLine = entity.CurrentLine;
+				e.CurrentFloorTile = entity.CurrentFloorTile;
 			}
 
 		}
