@@ -232,6 +232,8 @@ public class LevelLoading : MonoBehaviour {
 		newEntity.transform.position = (Vector3)currentMultiLineEnemy.FirstCellOffset * ratioProportion + new Vector3((currentMultiLineEnemy.CellNumber-1)*levelSelected.CellSize.x * ratioProportion,gameLines[currentMultiLineEnemy.LineNumber-1].transform.position.y,0); 
 		foreach(EntityPart part in newEntity.entityParts){
 			part.CurrentLine = gameLines[part.CurrentLineNro - 1];
+			part.CurrentFloorTile = part.CurrentLine.getTileByNumber(currentMultiLineEnemy.CellNumber);
+			part.OnCellChanged(null, part.CurrentFloorTile.AsCell);
 		}
 		return newEntity;
 	}

@@ -828,7 +828,7 @@ public class Entity : MonoBehaviour {
 		if (effect == stateEffect) {
 			stateEffect = null;
 			effect.EndEffect ();
-			controller.RemoveState (effect.State);
+			if (controller != null) controller.RemoveState (effect.State);
 		}
 	}
 
@@ -939,7 +939,7 @@ public class Entity : MonoBehaviour {
 	protected void manageStatus(StateData statusSet) {
 		if (stateEffect == null) {
 			stateEffect = StateEffect.CreateEffect (statusSet, this);
-			controller.SetState (statusSet);
+			if (controller != null) controller.SetState (statusSet);
 		} else {
 			if (stateEffect == statusSet) {
 				stateEffect.ResetEffect ();
