@@ -1,0 +1,151 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static NotSoDead.Tests.World;
+
+namespace NotSoDead.Tests
+{
+    /// <summary>Each special entity class's own rule, in the level that ships it.</summary>
+    public class SpecialEntityTests
+    {
+        /// <summary>A second start in the level with the squad picked (typed unit clicks; none on Level03, whose units are fixed).</summary>
+        static void StartLevel(string level, params string[] squad)
+        {
+            Fresh();
+            Do("wait 4", "tap", "wait 1");
+            PlayerPrefs.SetString("LevelSelected", level);
+            Restart("Game");
+            Do("wait 1");
+            Do(squad.Select(unit => "click Unit" + unit).ToArray());
+            if (squad.Length > 0) Do("click Go");
+            Do("click HideObjectives");
+        }
+
+        static void Until(System.Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds && !condition(); t += 0.1f) Do("wait 0.1");
+            Assert.True(condition());
+        }
+
+        static T One<T>() where T : Component { return Object.FindObjectsOfType<T>().Single(); }
+
+        static void Hit(Entity entity, int damage, StateData state = null) { entity.receiveDamage(damage, damage, Element.NEUTRAL, state, null); }
+
+        static Entity Named(string name) { return GameObject.Find(name).GetComponent<Entity>(); }
+
+        [Fact]
+        public void Job10_TheSpitterSpitsFromAfarTheTamerReleasesItsPetAndTheSpitterBitesIt()
+        {
+            StartLevel("Level05", "Jumper", "Jumper", "Jumper", "Skipper", "Skipper", "Skipper", "Spitter");
+            School.Instance.getUnitImprovementByEntityAndLevel(Resources.Load<EntityData>("Units/Spitter"), 2).Progress = 1;
+            Tamer tamer = One<Tamer>();
+            Entity dog = tamer.ReleaseAttackData.ReleasedEntity;
+            Assert.True(dog.IsWaiting);
+            Assert.Equal(9, dog.CurrentFloorTile.TileNumber);
+            Do("click SlotDeploy3", "click LineButton3");
+            MultiAttackEntity spitter = Named("Spitter3_1") as MultiAttackEntity;
+            Assert.Equal(new[] { 3, 4 }, spitter.AttacksDetails.Select(d => d.attack.Damage));
+            Assert.Equal(17, spitter.HP);
+            Animator animator = spitter.GetComponent<Animator>();
+            Until(() => animator.GetInteger("AttackNumber") == 1, 10);
+            Until(() => !dog.IsWaiting, 5);
+            Assert.Single(tamer.AttacksDetails);
+            Until(() => animator.GetInteger("AttackNumber") == 0 && dog.HP < 8, 5);
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
+        public void TheKaratekaThrowsTwiceThenKicksTheSkipperHitsOnceAndWalksOnAndTheJumperClearsAHole()
+        {
+            StartLevel("Level05", "Jumper", "Jumper", "Jumper", "Skipper", "Skipper", "Skipper", "Spitter");
+            MultiAttackEntity karateka = One<KaratekaController>().GetComponent<MultiAttackEntity>();
+            Assert.Equal(2, karateka.AttacksDetails.Count);
+            Do("click SlotDeploy1", "click LineButton1", "click SlotDeploy2", "click LineButton2");
+            Entity skipper = Named("Skipper2_1"), jumper = Named("Jumper1_1");
+            Until(() => Object.FindObjectsOfType<Throwable>().Length > 0, 5);
+            Until(() => jumper.CurrentFloorTile.TileNumber == 6 && jumper.isAlive(), 3);
+            Until(() => karateka.AttacksDetails.Count == 1, 5);
+            Assert.Equal(0, karateka.GetComponent<Animator>().GetInteger("AttackNumber"));
+            Until(() => karateka.HP < 20, 5);
+            Until(() => skipper.CurrentFloorTile.TileNumber == 10, 5);
+            Assert.Equal(16, karateka.HP);
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
+        public void TheBossJumpsLinesAndAFifthOfItsHealthLostDestroysItsLine()
+        {
+            StartLevel("Level03");
+            GuerrillaBoss boss = One<GuerrillaBoss>();
+            Line first = boss.CurrentLine;
+            Until(() => boss.IsChangingLine, 13);
+            Until(() => !boss.IsChangingLine && boss.CurrentLine != first, 2);
+            Line before = boss.CurrentLine;
+            Hit(boss, 3);
+            Assert.False(boss.IsMakingDeadlyFall);
+            Hit(boss, 6);
+            Assert.True(boss.IsMakingDeadlyFall);
+            Assert.False(before.Active);
+            Assert.All(Entity.findAllHumans().Where(h => h != boss), h => Assert.NotEqual(before, h.CurrentLine));
+            Until(() => !boss.IsMakingDeadlyFall, 4);
+            Assert.True(boss.CurrentLine.Active);
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
+        public void TheBunkersPartsAreTargetsOnTheirLinesAndShareItsHealth()
+        {
+            StartLevel("Level07", "Zombie", "Zombie", "Zombie", "Zombie", "Spitter", "Runner", "Spitter");
+            EntityComposite bunker = One<EntityComposite>();
+            EntityPart top = (EntityPart)bunker.entityParts[0], bottom = (EntityPart)bunker.entityParts[1];
+            Assert.Contains(top, EntitiesPositionController.Instance.entitiesPosition[Line.getLineByNumber(2).getCellByNumber(8)]);
+            Assert.Contains(bottom, EntitiesPositionController.Instance.entitiesPosition[Line.getLineByNumber(3).getCellByNumber(8)]);
+            Do("click SlotDeploy1", "click LineButton3");
+            Until(() => bunker.HP < 40, 8);
+            Assert.Equal(new[] { bunker.HP, bunker.HP }, new[] { top.HP, bottom.HP });
+            Hit(top, 50, Resources.Load<StateData>("States/Frost"));
+            Assert.True(bunker.isDead() && bottom.isDead());
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
+        public void TheWallTakesTheHitsUntilItBreaksAndTheWalkersStepInTwoPhases()
+        {
+            StartLevel("Level06", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner", "Skipper", "Skipper");
+            Entity walker = One<WallWalkerController>().GetComponent<Entity>();
+            Entity wall = walker.Shield;
+            Hit(walker, 10);
+            Assert.Equal((14, 5), (walker.HP, wall.HP));
+            Assert.True(walker.GetComponent<Animator>().GetBool("Wall"));
+            Hit(walker, 10);
+            Assert.Equal(14, walker.HP);
+            Assert.False(walker.GetComponent<Animator>().GetBool("Wall"));
+
+            Transform stepper = One<TwoStepsWalkerController>().transform;
+            Assert.Equal("camo_helmet", stepper.Find("Body/Head").GetComponent<SpriteRenderer>().sprite.name);
+            var xs = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 20; i++) { Do("wait 0.1"); xs.Add(stepper.position.x); }
+            var moves = xs.Zip(xs.Skip(1), (a, b) => b < a).ToList();
+            Assert.Contains(true, moves);
+            Assert.True(moves.Skip(moves.IndexOf(true)).Count(m => !m) >= 3);
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
+        public void TheMineBlastsOnceTheBombersExplosionHitsAndFrankysBoltShowsWhileItFights()
+        {
+            StartLevel("Level06", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner", "Skipper", "Skipper");
+            Do("click SlotDeploy1", "click LineButton4", "click LineButton3", "click SlotDeploy2", "click LineButton5");
+            Entity runner = Named("Runner5_1"), zombie = Named("Zombie4_1");
+            Until(() => runner.HP <= 2, 6);
+            Assert.Null(Object.FindObjectOfType<Mine>());
+            Until(() => zombie.HP < 15, 6);
+            Assert.Null(Object.FindObjectOfType<ExploderController>());
+            DigitalRuby.LightningBolt.LightningBoltScript bolt = One<FrankyController>().lightnings[0].lightningBolt;
+            Assert.True(bolt.ManualMode);
+            Until(() => !bolt.ManualMode, 10);
+            Assert.Equal(One<FrankyController>().GetComponent<Entity>().EnemyInRange.transform.position.x, bolt.EndObject.transform.position.x);
+            Assert.Empty(EngineDriver.Errors);
+        }
+    }
+}
