@@ -8,17 +8,14 @@ namespace NotSoDead.Tests
     /// <summary>Each special entity class's own rule, in the level that ships it.</summary>
     public class SpecialEntityTests
     {
-        /// <summary>A second start in the level with the squad picked (typed unit clicks; none on Level03, whose units are fixed).</summary>
-        static void StartLevel(string level, params string[] squad)
+        /// <summary>A second start in the level, whose units are fixed, with the objectives hidden.</summary>
+        static void StartLevel(string level)
         {
             Fresh();
             Do("wait 4", "tap", "wait 1");
             PlayerPrefs.SetString("LevelSelected", level);
             Restart("Game");
-            Do("wait 1");
-            Do(squad.Select(unit => "click Unit" + unit).ToArray());
-            if (squad.Length > 0) Do("click Go");
-            Do("click HideObjectives");
+            Do("wait 1", "click HideObjectives");
         }
 
         static void Until(System.Func<bool> condition, float seconds)
@@ -36,7 +33,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void Job10_TheSpitterSpitsFromAfarTheTamerReleasesItsPetAndTheSpitterBitesIt()
         {
-            StartLevel("Level05", "Jumper", "Jumper", "Jumper", "Skipper", "Skipper", "Skipper", "Spitter");
+            StartLevel("Level05");
             School.Instance.getUnitImprovementByEntityAndLevel(Resources.Load<EntityData>("Units/Spitter"), 2).Progress = 1;
             Tamer tamer = One<Tamer>();
             Entity dog = tamer.ReleaseAttackData.ReleasedEntity;
@@ -57,7 +54,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheKaratekaThrowsTwiceThenKicksTheSkipperHitsOnceAndWalksOnAndTheJumperClearsAHole()
         {
-            StartLevel("Level05", "Jumper", "Jumper", "Jumper", "Skipper", "Skipper", "Skipper", "Spitter");
+            StartLevel("Level05");
             MultiAttackEntity karateka = One<KaratekaController>().GetComponent<MultiAttackEntity>();
             Assert.Equal(2, karateka.AttacksDetails.Count);
             Do("click SlotDeploy1", "click LineButton1", "click SlotDeploy2", "click LineButton2");
@@ -95,7 +92,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheBunkersPartsAreTargetsOnTheirLinesAndShareItsHealth()
         {
-            StartLevel("Level07", "Zombie", "Zombie", "Zombie", "Zombie", "Spitter", "Runner", "Spitter");
+            StartLevel("Level07");
             EntityComposite bunker = One<EntityComposite>();
             EntityPart top = (EntityPart)bunker.entityParts[0], bottom = (EntityPart)bunker.entityParts[1];
             Assert.Contains(top, EntitiesPositionController.Instance.entitiesPosition[Line.getLineByNumber(2).getCellByNumber(8)]);
@@ -111,7 +108,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheWallTakesTheHitsUntilItBreaksAndTheWalkersStepInTwoPhases()
         {
-            StartLevel("Level06", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner", "Skipper", "Skipper");
+            StartLevel("Level06");
             Entity walker = One<WallWalkerController>().GetComponent<Entity>();
             Entity wall = walker.Shield;
             Hit(walker, 10);
@@ -134,7 +131,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheMineBlastsOnceTheBombersExplosionHitsAndFrankysBoltShowsWhileItFights()
         {
-            StartLevel("Level06", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner", "Skipper", "Skipper");
+            StartLevel("Level06");
             Do("click SlotDeploy1", "click LineButton4", "click LineButton3", "click SlotDeploy2", "click LineButton5");
             Entity runner = Named("Runner5_1"), zombie = Named("Zombie4_1");
             Until(() => runner.HP <= 2, 6);
@@ -145,6 +142,43 @@ namespace NotSoDead.Tests
             Assert.True(bolt.ManualMode);
             Until(() => !bolt.ManualMode, 10);
             Assert.Equal(One<FrankyController>().GetComponent<Entity>().EnemyInRange.transform.position.x, bolt.EndObject.transform.position.x);
+            Assert.Empty(EngineDriver.Errors);
+        }
+    
+
+        [Fact]
+        public void TheSentryFollowsItsPatternTheGrenadierHitsBackAndTheGrenadeLeavesABlast()
+        {
+            StartLevel("Level05");
+            SynchronizedAttackEntity sentry = One<SynchronizedAttackEntity>();
+            Entity grenadier = One<RadioAttackEntity>();
+            Do("click SlotDeploy1", "click LineButton1", "click LineButton5", "click SlotDeploy2", "click LineButton4");
+            Until(() => GameObject.Find("Blast(Clone)") != null, 8);
+            Entity skipper = Named("Skipper4_1");
+            int hp = skipper.HP;
+            for (float t = 0; t < 8 && grenadier.HP == 18; t += 0.1f) { hp = skipper.HP; Do("wait 0.1"); }
+            Assert.Equal(hp - 3, skipper.HP);
+            Until(() => sentry.CurrentAttackIndex == 1, 5);
+            Until(() => sentry.CurrentAttackIndex == 0, 3);
+            Assert.True(Named("Jumper5_1").HP < 12);
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
+        public void DurableAttacksLastWhileAnEnemyIsInRangeAndTheVulcanoBlowsFire()
+        {
+            StartLevel("Level07");
+            Do("click SlotDeploy1", "click LineButton1", "click LineButton4", "click LineButton5");
+            Transform vulcano = One<VulcanoController>().transform;
+            Until(() => vulcano.Find("FireBig").gameObject.activeSelf, 8);
+            Assert.False(vulcano.Find("FireNormal").gameObject.activeSelf);
+            Until(() => Object.FindObjectsOfType<PoolingParticle>().Length > 0, 1);
+            Until(() => vulcano.Find("FireNormal").gameObject.activeSelf, 1.5f);
+            ParticleSystem spray = One<ParticleDurableAttackController>().transform.Find("Spray").GetComponent<ParticleSystem>();
+            Until(() => spray.isPlaying && spray.loop, 6);
+            Animator flamer = Object.FindObjectsOfType<EntityDurableAttackController>().Single(c => c.GetType() == typeof(EntityDurableAttackController)).GetComponent<Animator>();
+            Until(() => flamer.GetBool("Attack"), 8);
+            Until(() => !spray.isPlaying && !flamer.GetBool("Attack"), 15);
             Assert.Empty(EngineDriver.Errors);
         }
     }
