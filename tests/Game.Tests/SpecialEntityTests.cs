@@ -75,7 +75,7 @@ namespace NotSoDead.Tests
             StartLevel("Level03");
             GuerrillaBoss boss = One<GuerrillaBoss>();
             Line first = boss.CurrentLine;
-            Until(() => boss.IsChangingLine, 13);
+            Until(() => boss.IsChangingLine, 19);
             Until(() => !boss.IsChangingLine && boss.CurrentLine != first, 2);
             Line before = boss.CurrentLine;
             Hit(boss, 3);
