@@ -16,7 +16,7 @@ namespace NotSoDead.Player
             Transform dots = Ui("Dots", canvas.transform).transform;
             BezierSpline spline = Ui("Map", canvas.transform).AddComponent<BezierSpline>();
 
-            string[] levels = { "Level01", "Level02", "Level03", "Level04" };
+            string[] levels = { "Level01", "Level02", "Level03", "Level04", "Level05", "Level06", "Level07" };
             var curves = new List<BezierCurveDetail> { Curve(true, null, null) };
             foreach (string name in levels)
             {

@@ -95,6 +95,8 @@ namespace NotSoDead.Player
         {
             Console.WriteLine("scene: " + EngineDriver.ActiveScene);
             foreach (var kv in Texts()) Console.WriteLine("  " + kv.Key + ": " + kv.Value);
+            var greyed = EngineDriver.Hierarchy().Where(o => o.activeInHierarchy && o.GetComponent<Selectable>() is Selectable s && !s.interactable);
+            if (greyed.Any()) Console.WriteLine("  greyed out: " + string.Join(", ", greyed.Select(o => o.name)));
             var repeated = EngineDriver.Hierarchy().Where(o => o.activeInHierarchy).GroupBy(o => o.name).Where(g => g.Count() > 1).ToDictionary(g => g.Key, g => g.ToList());
             Func<GameObject, string> name = o => repeated.TryGetValue(o.name, out var same) ? o.name + "#" + (same.IndexOf(o) + 1) : o.name;
             foreach (Entity e in UnityEngine.Object.FindObjectsOfType<Entity>().OrderBy(e => e.CurrentLineNro))

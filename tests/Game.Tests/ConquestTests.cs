@@ -19,7 +19,7 @@ namespace NotSoDead.Tests
             Fresh("LevelSelector");
             Do("wait 0.5");
             Assert.Equal(2, Count("PathDotAvailable(Clone)"));
-            Assert.Equal(14, Count("PathDotUnavailable(Clone)"));
+            Assert.Equal(26, Count("PathDotUnavailable(Clone)"));
             Do("hover Level 2Btn");
             Assert.Equal("2", Active("Requirements/Container/UnitRequirement(Clone)/Level/Number").GetComponent<Text>().text);
             Do("hover Level 1Btn");
