@@ -828,7 +828,7 @@ public class Entity : MonoBehaviour {
 		if (effect == stateEffect) {
 			stateEffect = null;
 			effect.EndEffect ();
-			controller.RemoveState (effect.State);
+			if (controller != null) controller.RemoveState (effect.State);
 		}
 	}
 
@@ -859,8 +859,8 @@ public class Entity : MonoBehaviour {
 		int b;
 		if (SingleEnemy) {
 			if (enemyInRangeOfAttack != null) {
-				b = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemyInRange));
-				enemyInRange.receiveDamage (b, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, enemyInRange),base.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
+				b = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemyInRangeOfAttack));
+				enemyInRangeOfAttack.receiveDamage (b, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, enemyInRangeOfAttack),base.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
 			}
 		} else {
 			StateData stateApplied;
@@ -939,7 +939,7 @@ public class Entity : MonoBehaviour {
 	protected void manageStatus(StateData statusSet) {
 		if (stateEffect == null) {
 			stateEffect = StateEffect.CreateEffect (statusSet, this);
-			controller.SetState (statusSet);
+			if (controller != null) controller.SetState (statusSet);
 		} else {
 			if (stateEffect == statusSet) {
 				stateEffect.ResetEffect ();
