@@ -211,7 +211,8 @@ namespace NotSoDead.Player
         }
 
         /// <summary>
-        /// The gameplay GUI, off until the units are sent: six deploy slots (SlotsDeployController), the line buttons and the cells' parent.
+        /// The gameplay GUI, off until the units are sent: six deploy slots (SlotsDeployController, slots scaled to the board) and the
+        /// line buttons; the cell buttons' parent is under "Canvas Background", whose raycaster EntityHover uses.
         /// </summary>
         static GameObject GameplayGui(List<Line> lines, TutorialController tutorial, Canvas background, out SlotsDeployController deploy)
         {
