@@ -22,7 +22,7 @@ namespace NotSoDead.Tests
             Restart();
             Do("wait 4", "tap", "wait 1");
             Assert.Equal("MainMenu", EngineDriver.ActiveScene);
-            Assert.Equal(25, ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Bones")));
+            Assert.Equal(25, Amount("Bones"));
             Assert.Empty(EngineDriver.Errors);
         }
 

@@ -8,11 +8,7 @@ namespace NotSoDead.Tests
 {
     public class BreedingTests
     {
-        static string Text(string name) { return EngineDriver.FindActive(name).GetComponent<Text>().text; }
-        static int Glug() { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Glug")); }
         static int Owned(string unit) { return UnitsInventory.getUnitsInventory().getUnitDetailFor(Resources.Load<EntityData>("Units/" + unit)).Quantity; }
-        static string Said(string key) { return LanguageManager.Instance.GetLang().getString(key); }
-
         [Fact]
         public void TwoZombiesBredAreInProgressAndJoinTheInventoryAfterARestart()
         {
@@ -20,7 +16,7 @@ namespace NotSoDead.Tests
             Do("wait 1", "click BreedingBtn", "wait 1", "click Zombie/BuildBtn", "click MinusBtn", "click MinusBtn");
             Assert.Equal(("02", "20/100"), (Text("BreedingPopup/BuildAmount"), Text("Resources/Glug/ToSpend")));
             Do("click BreedBtn");
-            Assert.Equal(("2", 80, "80"), (Text("Slot1/Amount/Building"), Glug(), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
+            Assert.Equal(("2", 80, "80"), (Text("Slot1/Amount/Building"), Amount("Glug"), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
             Assert.Equal("00:04", Text("Slot1/TimeLeft"));
 
             Thread.Sleep(4100);
@@ -39,11 +35,11 @@ namespace NotSoDead.Tests
             Assert.Equal(("+100 glug", "200"), (Text("GlugBar/Message"), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
             Thread.Sleep(2100);
             Do("wait 3", "click CollectBtn");
-            int collected = Glug() - 200;
+            int collected = Amount("Glug") - 200;
             Assert.InRange(collected, 2, 3);
-            Assert.Equal(("+" + collected + " glug", Glug().ToString()), (Text("GlugBar/Message"), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
+            Assert.Equal(("+" + collected + " glug", Amount("Glug").ToString()), (Text("GlugBar/Message"), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
             Restart("MainMenu");
-            Assert.Equal(200 + collected, Glug());
+            Assert.Equal(200 + collected, Amount("Glug"));
             Assert.InRange(ResourcesInventory.getResourcesInventory().GlugCreator.Amount, 0, 1);
         }
 
@@ -57,13 +53,13 @@ namespace NotSoDead.Tests
             Do("click BreedBtn", "click Runner/BuildBtn", "click BreedBtn", "click Zombie/BuildBtn");
             Assert.Equal(("01", "10/0"), (Text("BreedingPopup/BuildAmount"), Text("Resources/Glug/ToSpend")));
             Do("click BreedBtn", "click CloseBtn", "click Brute/BuildBtn");
-            Assert.Equal(Said("Build_NoSlotsAvailable"), Text("Message"));
-            Assert.Equal((0, 8), (Glug(), UnitHelper.getUnitsAmount(false, true)));
+            Assert.Equal(Say("Build_NoSlotsAvailable"), Text("Message"));
+            Assert.Equal((0, 8), (Amount("Glug"), UnitHelper.getUnitsAmount(false, true)));
 
             ResourcesInventory.getResourcesInventory().addResource(Resources.Load<Resource>("GameResources/Glug"), 60);
             Do("wait 3", "click Runner/BuildBtn", "click BreedBtn", "click Runner/BuildBtn");
             Assert.Equal(20, UnitHelper.getUnitsAmount(true, true));
-            Assert.Equal(Said("Build_CantCreateMoreUnits"), Text("Message"));
+            Assert.Equal(Say("Build_CantCreateMoreUnits"), Text("Message"));
             Assert.True(EngineDriver.FindActive("Slot3").GetComponent<SlotBuildingUnit2>().Locked);
         }
 
@@ -73,14 +69,14 @@ namespace NotSoDead.Tests
             Fresh("MainMenu");
             Do("wait 1", "click BreedingBtn", "wait 1", "click Zombie/BuildBtn", "click MinusBtn", "click MinusBtn", "click BreedBtn",
                "click Zombie/BuildBtn", "click BreedBtn", "click BackBtn", "wait 1", "click BreedingBtn", "wait 1");
-            Assert.Equal(("4", 60), (Text("Slot1/Amount/Building"), Glug()));
+            Assert.Equal(("4", 60), (Text("Slot1/Amount/Building"), Amount("Glug")));
             Assert.True(EngineDriver.FindActive("Slot2").GetComponent<SlotBuildingUnit2>().IsEmpty());
             Do("click Slot1/CancelBtn");
-            Assert.Equal((100, "100"), (Glug(), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
+            Assert.Equal((100, "100"), (Amount("Glug"), Text("ResourcesBar/ResourceInMM(Clone)/Amount#1")));
             Assert.Empty(UnitsInventory.getUnitsInventory().UnitsBeingCreated);
             Restart("MainMenu");
             Do("wait 1");
-            Assert.Equal((100, 6), (Glug(), Owned("Zombie")));
+            Assert.Equal((100, 6), (Amount("Glug"), Owned("Zombie")));
         }
 
         [Fact]

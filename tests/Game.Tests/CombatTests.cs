@@ -9,39 +9,13 @@ namespace NotSoDead.Tests
 {
     public class CombatTests
     {
-        /// <summary>A second start in the level, the squad sent (five zombies, or the level's fixed units) and the objectives hidden.</summary>
-        static void StartLevel(string level)
-        {
-            Fresh();
-            Do("wait 4", "tap", "wait 1");
-            PlayerPrefs.SetString("LevelSelected", level);
-            Restart("Game");
-            Do("wait 1");
-            if (level != "Level03") Do("click UnitZombie", "click UnitZombie", "click UnitZombie", "click UnitZombie", "click UnitRunner", "click UnitRunner", "click Go");
-            Do("click HideObjectives");
-        }
-
-        static Entity On(int line, int cell)
-        {
-            return Entity.findAllHumans().First(e => e.CurrentLineNro == line && e.CurrentFloorTile.TileNumber == cell);
-        }
-
-        static Entity Zombie(string name) { return GameObject.Find(name).GetComponent<Entity>(); }
-
-        /// <summary>Waits in steps of a tenth of a second until the condition holds (at most the given seconds).</summary>
-        static void Until(System.Func<bool> condition, float seconds)
-        {
-            for (float t = 0; t < seconds && !condition(); t += 0.1f) Do("wait 0.1");
-            Assert.True(condition());
-        }
-
         [Fact]
         public void Job10_AZombieBeatsAHumanOnALine()
         {
-            StartLevel("Level01");
-            Entity soldier = On(3, 8);
+            Play("Level01", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Entity soldier = Human(3, 8);
             Do("click SlotDeploy1", "click LineButton3", "wait 2", "click SlotDeploy1", "click LineButton3", "wait 6");
-            Entity first = Zombie("Zombie3_1");
+            Entity first = Named("Zombie3_1");
             Assert.Equal(7, first.CurrentFloorTile.TileNumber);
             Assert.True(soldier.HP < 20 && first.HP < 15);
             Assert.Contains(GameManager.Instance.HealthBarsContainer.GetComponentsInChildren<Slider>(), bar => bar.value == soldier.HP / 20f);
@@ -57,10 +31,10 @@ namespace NotSoDead.Tests
         [Fact]
         public void ElementsSetTheDamageTheShieldTakesItFirstAndTheBruteHitsBack()
         {
-            StartLevel("Level03");
-            Entity soldier = On(2, 8), shooter = On(1, 9), pyro = On(3, 9);
+            Play("Level03");
+            Entity soldier = Human(2, 8), shooter = Human(1, 9), pyro = Human(3, 9);
             Do("click SlotDeploy3", "click LineButton1", "click SlotDeploy2", "click LineButton5");
-            Entity brute = Zombie("Brute1_1"), runner = Zombie("Runner5_1");
+            Entity brute = Named("Brute1_1"), runner = Named("Runner5_1");
             Until(() => soldier.HP < 20, 20);
             Assert.Equal(7, brute.CurrentFloorTile.TileNumber);
             Assert.Equal(14, soldier.HP);
@@ -86,9 +60,9 @@ namespace NotSoDead.Tests
         [Fact]
         public void StatesBurnSlowOrStopAUnitAndGiveWayByElement()
         {
-            StartLevel("Level02");
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click SlotDeploy1", "click LineButton2", "click SlotDeploy1", "click LineButton3", "wait 1");
-            Entity fighter = Zombie("Zombie2_1"), walker = Zombie("Zombie3_1"), soldier = On(1, 9);
+            Entity fighter = Named("Zombie2_1"), walker = Named("Zombie3_1"), soldier = Human(1, 9);
             System.Func<float> step = () => { float x = walker.transform.position.x; Do("wait 0.5"); return walker.transform.position.x - x; };
             float normal = step();
             walker.receiveDamage(0, 0, Element.ICE, StateData.GetFrostState(), null);
@@ -116,9 +90,9 @@ namespace NotSoDead.Tests
         [Fact]
         public void UnitsChangeLineOnRampsAndFallInHoles()
         {
-            StartLevel("Level02");
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click SlotDeploy1", "click LineButton3", "click SlotDeploy1", "click LineButton4", "click SlotDeploy2", "click LineButton1");
-            Entity up = Zombie("Zombie3_1"), down = Zombie("Zombie4_1"), runner = Zombie("Runner1_1");
+            Entity up = Named("Zombie3_1"), down = Named("Zombie4_1"), runner = Named("Runner1_1");
             Until(() => runner.isDead(), 5);
             Assert.Equal((1, 5), (runner.CurrentLineNro, runner.CurrentFloorTile.TileNumber));
             Until(() => down.isDead(), 10);
@@ -130,9 +104,9 @@ namespace NotSoDead.Tests
             Assert.Same(Line.getLineByNumber(2).transform, up.transform.parent);
             Assert.True(up.isAlive());
 
-            StartLevel("Level03");
+            Play("Level03");
             Do("click SlotDeploy1", "click LineButton2", "wait 1.5", "click SlotDeploy1", "click LineButton2", "wait 5");
-            Assert.Equal(new[] { 1, 3 }, new[] { "Zombie2_1", "Zombie2_2" }.Select(z => Zombie(z).CurrentLineNro).OrderBy(n => n));
+            Assert.Equal(new[] { 1, 3 }, new[] { "Zombie2_1", "Zombie2_2" }.Select(z => Named(z).CurrentLineNro).OrderBy(n => n));
             Assert.Empty(EngineDriver.Errors);
         }
     }

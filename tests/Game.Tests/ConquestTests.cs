@@ -8,7 +8,6 @@ namespace NotSoDead.Tests
 {
     public class ConquestTests
     {
-        static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
         static Resource Glug { get { return Resources.Load<Resource>("GameResources/Glug"); } }
         static GameObject Active(string name) { return EngineDriver.FindActive(name); }
         static int Count(string name) { return EngineDriver.Objects.Count(o => o.name == name); }

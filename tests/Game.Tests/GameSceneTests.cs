@@ -10,18 +10,6 @@ namespace NotSoDead.Tests
 {
     public class GameSceneTests
     {
-        /// <summary>A second start on a data folder whose first run chose the level.</summary>
-        static void StartLevel(string level)
-        {
-            Fresh();
-            Do("wait 4", "tap", "wait 1");
-            PlayerPrefs.SetString("LevelSelected", level);
-            Restart("Game");
-            Do("wait 1");
-        }
-
-        static string Text(string path) { return EngineDriver.FindActive(path)?.GetComponent<Text>().text; }
-
         static bool Shown(string message)
         {
             string text = LanguageManager.Instance.GetLang().getString(message);

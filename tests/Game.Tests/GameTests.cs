@@ -8,34 +8,14 @@ namespace NotSoDead.Tests
 {
     public class GameTests
     {
-        /// <summary>A level started on a data folder whose first run is done, with these units sent ("Zombie", "Runner", ...).</summary>
-        static void Play(string level, params string[] units)
-        {
-            Fresh();
-            Do("wait 4", "tap", "wait 1");
-            PlayerPrefs.SetString("LevelSelected", level);
-            Restart("Game");
-            Do("wait 1");
-            Do(units.Select(u => "click Unit" + u).Concat(units.Length > 0 ? new[] { "click Go" } : new string[0]).ToArray());
-            Do("click HideObjectives", "wait 0.1");
-        }
-
-        static Entity Human(int line, int cell) { return Entity.findAllHumans().Single(h => h.CurrentLineNro == line && h.CurrentFloorTile.TileNumber == cell); }
-
         /// <summary>The game's own damage call, until the entity dies (a shield takes the first hits).</summary>
         static void Kill(Entity entity) { while (entity.isAlive()) entity.receiveDamage(100, 100, Element.NEUTRAL, null, null); }
 
         static Objective Objective(ObjectiveType type) { return Find<GameObjectivesController>().objectives.Single(o => o.Type == type); }
 
-        static bool Active(string name) { return EngineDriver.FindActive(name) != null; }
-
-        static int Amount(string slot) { return int.Parse(EngineDriver.FindActive(slot + "/SlotContainer/AmountHolder/Amount").GetComponent<Text>().text); }
+        static int InSlot(string slot) { return int.Parse(EngineDriver.FindActive(slot + "/SlotContainer/AmountHolder/Amount").GetComponent<Text>().text); }
 
         static int Flags() { return Object.FindObjectsOfType<ZombieDropFlag>().Count(f => f.transform.Find("Flag").gameObject.activeSelf); }
-
-        static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
-
-        static int Glug() { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Glug")); }
 
         [Fact]
         public void Job9_ALineAHumanOrADragDeploysTheSelectedUnitAndAnIdleSlotGetsTheArrow()
@@ -48,11 +28,11 @@ namespace NotSoDead.Tests
             Assert.Equal(new[] { ("Zombie", 1), ("Runner", 4), ("Zombie", 5) }, zombies.Select(z => (z.PrefabName, z.CurrentLineNro)).OrderBy(z => z.Item2));
             UnitImprovement level = GameProgress.getGameProgress().getUnitImprovementByLevel(Unit("Zombie"), GameProgress.getGameProgress().getUnitLevelNro(Unit("Zombie")));
             Assert.Equal(level.Life, zombies.First().MaxHP);
-            Assert.Equal((2, 1, 3), (Amount("SlotDeploy1"), Amount("SlotDeploy2"), GameManager.Instance.UnitsDeployed));
+            Assert.Equal((2, 1, 3), (InSlot("SlotDeploy1"), InSlot("SlotDeploy2"), GameManager.Instance.UnitsDeployed));
             Assert.Equal(4, UnitsInventory.getUnitsInventory().getUnitDetailFor(Unit("Zombie")).Quantity);
 
             Do("click LineButton4", "wait 6");
-            Assert.True(Active("SlotDeploy1/IndicatorPoint/ClickThisIndicator(Clone)"));
+            Assert.True(Shown("SlotDeploy1/IndicatorPoint/ClickThisIndicator(Clone)"));
             Do("click LineButton3");
             Assert.Equal(LanguageManager.Instance.GetLang().getString("Deploy_HaveToSelectUnit"), EngineDriver.FindActive("Message").GetComponent<Text>().text);
             Assert.Empty(EngineDriver.Errors);
@@ -71,12 +51,12 @@ namespace NotSoDead.Tests
             Kill(Human(4, 8));
             Assert.Equal(1, Flags());
             Do("wait 3");
-            Assert.Equal(4, Amount("SlotDeploy2"));
+            Assert.Equal(4, InSlot("SlotDeploy2"));
             Assert.True(resources.getResourceAmount(bones) > before);
             Assert.Empty(EngineDriver.Errors);
             Restart(null);
             Persister.LoadGameData();
-            Assert.True(ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/Bones")) > before);
+            Assert.True(Amount("Bones") > before);
             Assert.Equal(4, UnitsInventory.getUnitsInventory().getUnitDetailFor(Unit("Runner")).Quantity);
         }
 
@@ -89,12 +69,12 @@ namespace NotSoDead.Tests
             Assert.False(GameManager.Instance.IsFinished);
             Kill(Human(1, 9));
             Assert.True(GameManager.Instance.IsFinished);
-            Assert.Equal(150, Glug());
+            Assert.Equal(150, Amount("Glug"));
             Do("wait 3");
-            Assert.False(Active("FinishedPanel"));
+            Assert.False(Shown("FinishedPanel"));
             Do("mouse RewardBox(Clone)", "wait 4");
             Assert.Equal("50", EngineDriver.FindActive("Prizes/ResourcePrize(Clone)/AmountContainer/Amount").GetComponent<Text>().text);
-            Assert.True(Active("FinishedPanel/Victory") && Active("FinishedPanel/NextLevel"));
+            Assert.True(Shown("FinishedPanel/Victory") && Shown("FinishedPanel/NextLevel"));
             Assert.All(new[] { "Star1/SmallStar", "Star2/BigStar", "Star3/BigStar" }, star => Assert.True(EngineDriver.FindActive(star).GetComponent<Toggle>().isOn));
 
             Do("click NextLevel", "wait 1");
@@ -114,9 +94,9 @@ namespace NotSoDead.Tests
             Do("click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5");
             Entity.findAllZombies().ForEach(Kill);
             Do("wait 2");
-            Assert.True(Active("FinishedPanel/Defeat") && !Active("FinishedPanel/Victory") && !Active("FinishedPanel/NextLevel"));
+            Assert.True(Shown("FinishedPanel/Defeat") && !Shown("FinishedPanel/Victory") && !Shown("FinishedPanel/NextLevel"));
             Do("click Retry", "wait 1");
-            Assert.Equal((4, 2), (Amount("Slot1"), Amount("Slot2")));
+            Assert.Equal((4, 2), (InSlot("Slot1"), InSlot("Slot2")));
             Do("click Go", "click LineButton5", "key Escape", "click SettingsScreen/Exit", "wait 1");
             Assert.Equal("LevelSelector", EngineDriver.ActiveScene);
             Assert.Empty(EngineDriver.Errors);
@@ -131,10 +111,10 @@ namespace NotSoDead.Tests
             Vector3 at = zombie.transform.position;
             Do("wait 1");
             Assert.Equal((0f, at), (Time.timeScale, zombie.transform.position));
-            Assert.True(Active("SettingsScreen") && Active("ScreenMask") && Active("GameMask"));
+            Assert.True(Shown("SettingsScreen") && Shown("ScreenMask") && Shown("GameMask"));
             Assert.Equal(LanguageManager.Instance.GetLang().getString("SettingsPanel_Music"), EngineDriver.FindActive("SettingsScreen/MusicText").GetComponent<Text>().text);
             Do("key Escape");
-            Assert.True(Time.timeScale == 1 && !Active("SettingsScreen") && !Active("ScreenMask") && !Active("GameMask"));
+            Assert.True(Time.timeScale == 1 && !Shown("SettingsScreen") && !Shown("ScreenMask") && !Shown("GameMask"));
 
             GameManager.Instance.SleepOnPositiveHit(Human(1, 9));
             Assert.Equal(0.5f, Time.timeScale);
@@ -160,7 +140,7 @@ namespace NotSoDead.Tests
             Assert.False(GameManager.Instance.IsFinished);
             Kill(humans[2]);
             Do("wait 2");
-            Assert.True(Active("FinishedPanel/Victory"));
+            Assert.True(Shown("FinishedPanel/Victory"));
             Assert.Empty(EngineDriver.Errors);
         }
 

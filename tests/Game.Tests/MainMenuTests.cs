@@ -8,8 +8,6 @@ namespace NotSoDead.Tests
 {
     public class MainMenuTests
     {
-        static bool Shown(string name) { return EngineDriver.FindActive(name) != null; }
-
         [Fact]
         public void MenusSwitchAndGoBackAndTheChosenRegionsLevelStartsTheGame()
         {

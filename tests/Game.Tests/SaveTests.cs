@@ -8,7 +8,6 @@ namespace NotSoDead.Tests
 {
     public class SaveTests
     {
-        static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
         static Resource Res(string name) { return Resources.Load<Resource>("GameResources/" + name); }
 
         [Fact]

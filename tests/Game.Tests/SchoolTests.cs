@@ -10,10 +10,6 @@ namespace NotSoDead.Tests
     /// <summary>School (job 14) and workshop (job 15) of the main menu. Their timers use the real clock: these tests sleep.</summary>
     public class SchoolTests
     {
-        static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
-        static int Amount(string resource) { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/" + resource)); }
-        static string Shown(string name) { return EngineDriver.FindActive(name).GetComponent<Text>().text; }
-        static string Say(string key) { return LanguageManager.Instance.GetLang().getString(key); }
         static bool Interactable(string name) { return EngineDriver.FindActive(name).GetComponent<Button>().interactable; }
         static void SleepFor(Improvement improvement) { Thread.Sleep(TimeSpan.FromSeconds(improvement.TimeLeft + 0.2)); }
 
@@ -22,22 +18,22 @@ namespace NotSoDead.Tests
         {
             Fresh("MainMenu");
             Do("click SchoolBtn");
-            Assert.Equal(Say("School_Status_Locked"), Shown("Brute/Status/StatusTxt"));
+            Assert.Equal(Say("School_Status_Locked"), Text("Brute/Status/StatusTxt"));
             Do("click Zombie/Neutral", "click StudyBtn");
             Assert.Equal((80, 18), (Amount("Glug"), Amount("Bones")));
-            Assert.Equal(Say("School_Status_Learning"), Shown("Zombie/Status/StatusTxt"));
+            Assert.Equal(Say("School_Status_Learning"), Text("Zombie/Status/StatusTxt"));
             Assert.NotNull(EngineDriver.FindActive("Zombie/CancelBtn"));
 
             Restart("MainMenu");
             Do("click SchoolBtn");
-            Assert.Equal(Say("School_Status_Learning"), Shown("Zombie/Status/StatusTxt"));
+            Assert.Equal(Say("School_Status_Learning"), Text("Zombie/Status/StatusTxt"));
             SleepFor(School.Instance.getUnitImprovementByEntityAndLevel(Unit("Zombie"), 2));
             Do("wait 1");
-            Assert.Equal(("Lv: 2", Say("School_Status_Idle")), (Shown("Zombie/Level"), Shown("Zombie/Status/StatusTxt")));
+            Assert.Equal(("Lv: 2", Say("School_Status_Idle")), (Text("Zombie/Level"), Text("Zombie/Status/StatusTxt")));
 
             Restart("MainMenu");
             Do("click SchoolBtn");
-            Assert.Equal("Lv: 2", Shown("Zombie/Level"));
+            Assert.Equal("Lv: 2", Text("Zombie/Level"));
             Assert.Equal(80, Amount("Glug"));
         }
 
@@ -46,7 +42,7 @@ namespace NotSoDead.Tests
         {
             Fresh("MainMenu");
             Do("click SchoolBtn", "click Runner/Neutral", "click StudyBtn", "click Runner/CancelBtn");
-            Assert.Equal(Say("School_Status_Idle"), Shown("Runner/Status/StatusTxt"));
+            Assert.Equal(Say("School_Status_Idle"), Text("Runner/Status/StatusTxt"));
             Assert.Null(EngineDriver.FindActive("Runner/CancelBtn"));
 
             Restart("MainMenu");
@@ -61,7 +57,7 @@ namespace NotSoDead.Tests
             Fresh("MainMenu");
             ResourcesInventory.getResourcesInventory().addResource(Resources.Load<Resource>("GameResources/Glug"), -90);
             Do("click SchoolBtn", "click Zombie/Neutral");
-            Assert.Equal(("20", "10"), (Shown("SchoolPopup/Resources/Glug/Required"), Shown("SchoolPopup/Resources/Glug/Balance")));
+            Assert.Equal(("20", "10"), (Text("SchoolPopup/Resources/Glug/Required"), Text("SchoolPopup/Resources/Glug/Balance")));
             Assert.False(Interactable("StudyBtn"));
             Do("click StudyBtn", "click SchoolMenu/BackBtn", "click WorkshopBtn", "click Autoloot/UpdateBtn");
             Assert.False(Interactable("BuyBtn"));
@@ -89,7 +85,7 @@ namespace NotSoDead.Tests
             Do("wait 10");
             Assert.Equal((3, 6, 30, 12, 40, true), (progress.calcBreedingSlotAmount(), progress.calcDeploySlotAmount(), progress.calcUnitLimit(),
                 progress.calcUnitInGameLimit(), progress.calcDropPercentage(), progress.hasAutoLoot()));
-            Assert.Equal(("+1", Say("Slot_Breed_description").Replace("@1", "3")), (Shown("SlotAmountBreeding/ExtraValue"), Shown("SlotAmountBreeding/Description")));
+            Assert.Equal(("+1", Say("Slot_Breed_description").Replace("@1", "3")), (Text("SlotAmountBreeding/ExtraValue"), Text("SlotAmountBreeding/Description")));
             Assert.False(Interactable("SlotAmountBreeding/UpdateBtn"));
         }
     }

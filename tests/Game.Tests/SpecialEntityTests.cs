@@ -8,32 +8,14 @@ namespace NotSoDead.Tests
     /// <summary>Each special entity class's own rule, in the level that ships it.</summary>
     public class SpecialEntityTests
     {
-        /// <summary>A second start in the level, whose units are fixed, with the objectives hidden.</summary>
-        static void StartLevel(string level)
-        {
-            Fresh();
-            Do("wait 4", "tap", "wait 1");
-            PlayerPrefs.SetString("LevelSelected", level);
-            Restart("Game");
-            Do("wait 1", "click HideObjectives");
-        }
-
-        static void Until(System.Func<bool> condition, float seconds)
-        {
-            for (float t = 0; t < seconds && !condition(); t += 0.1f) Do("wait 0.1");
-            Assert.True(condition());
-        }
-
         static T One<T>() where T : Component { return Object.FindObjectsOfType<T>().Single(); }
 
         static void Hit(Entity entity, int damage, StateData state = null) { entity.receiveDamage(damage, damage, Element.NEUTRAL, state, null); }
 
-        static Entity Named(string name) { return GameObject.Find(name).GetComponent<Entity>(); }
-
         [Fact]
         public void Job10_TheSpitterSpitsFromAfarTheTamerReleasesItsPetAndTheSpitterBitesIt()
         {
-            StartLevel("Level05");
+            Play("Level05");
             School.Instance.getUnitImprovementByEntityAndLevel(Resources.Load<EntityData>("Units/Spitter"), 2).Progress = 1;
             Tamer tamer = One<Tamer>();
             Entity dog = tamer.ReleaseAttackData.ReleasedEntity;
@@ -54,7 +36,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheKaratekaThrowsTwiceThenKicksTheSkipperHitsOnceAndWalksOnAndTheJumperClearsAHole()
         {
-            StartLevel("Level05");
+            Play("Level05");
             MultiAttackEntity karateka = One<KaratekaController>().GetComponent<MultiAttackEntity>();
             Assert.Equal(2, karateka.AttacksDetails.Count);
             Do("click SlotDeploy1", "click LineButton1", "click SlotDeploy2", "click LineButton2");
@@ -72,7 +54,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheBossJumpsLinesAndAFifthOfItsHealthLostDestroysItsLine()
         {
-            StartLevel("Level03");
+            Play("Level03");
             GuerrillaBoss boss = One<GuerrillaBoss>();
             Line first = boss.CurrentLine;
             Until(() => boss.IsChangingLine, 19);
@@ -92,7 +74,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheBunkersPartsAreTargetsOnTheirLinesAndShareItsHealth()
         {
-            StartLevel("Level07");
+            Play("Level07");
             EntityComposite bunker = One<EntityComposite>();
             EntityPart top = (EntityPart)bunker.entityParts[0], bottom = (EntityPart)bunker.entityParts[1];
             Assert.Contains(top, EntitiesPositionController.Instance.entitiesPosition[Line.getLineByNumber(2).getCellByNumber(8)]);
@@ -108,7 +90,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheWallTakesTheHitsUntilItBreaksAndTheWalkersStepInTwoPhases()
         {
-            StartLevel("Level06");
+            Play("Level06");
             Entity walker = One<WallWalkerController>().GetComponent<Entity>();
             Entity wall = walker.Shield;
             Hit(walker, 10);
@@ -131,7 +113,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheMineBlastsOnceTheBombersExplosionHitsAndFrankysBoltShowsWhileItFights()
         {
-            StartLevel("Level06");
+            Play("Level06");
             Do("click SlotDeploy1", "click LineButton4", "click LineButton3", "click SlotDeploy2", "click LineButton5");
             Entity runner = Named("Runner5_1"), zombie = Named("Zombie4_1");
             Until(() => runner.HP <= 2, 6);
@@ -149,7 +131,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void TheSentryFollowsItsPatternTheGrenadierHitsBackAndTheGrenadeLeavesABlast()
         {
-            StartLevel("Level05");
+            Play("Level05");
             SynchronizedAttackEntity sentry = One<SynchronizedAttackEntity>();
             Entity grenadier = One<RadioAttackEntity>();
             Do("click SlotDeploy1", "click LineButton1", "click LineButton5", "click SlotDeploy2", "click LineButton4");
@@ -167,7 +149,7 @@ namespace NotSoDead.Tests
         [Fact]
         public void DurableAttacksLastWhileAnEnemyIsInRangeAndTheVulcanoBlowsFire()
         {
-            StartLevel("Level07");
+            Play("Level07");
             Do("click SlotDeploy1", "click LineButton1", "click LineButton4", "click LineButton5");
             Transform vulcano = One<VulcanoController>().transform;
             Until(() => vulcano.Find("FireBig").gameObject.activeSelf, 8);

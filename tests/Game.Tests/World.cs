@@ -42,5 +42,38 @@ namespace NotSoDead.Tests
         }
 
         public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+        /// <summary>A second start in the level: a first run on a new data folder, then the Game scene with the level chosen.</summary>
+        public static void StartLevel(string level)
+        {
+            Fresh();
+            Do("wait 4", "tap", "wait 1");
+            PlayerPrefs.SetString("LevelSelected", level);
+            Restart("Game");
+            Do("wait 1");
+        }
+
+        /// <summary>The level started with these units sent ("Zombie", "Runner", ...; none where its units are fixed) and the objectives hidden.</summary>
+        public static void Play(string level, params string[] units)
+        {
+            StartLevel(level);
+            Do(units.Select(u => "click Unit" + u).Concat(units.Length > 0 ? new[] { "click Go" } : new string[0]).ToArray());
+            Do("click HideObjectives");
+        }
+
+        /// <summary>Waits in steps of a tenth of a second until the condition holds (at most the given seconds).</summary>
+        public static void Until(Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds && !condition(); t += 0.1f) Do("wait 0.1");
+            Assert.True(condition());
+        }
+
+        public static Entity Named(string name) { return GameObject.Find(name).GetComponent<Entity>(); }
+        public static Entity Human(int line, int cell) { return Entity.findAllHumans().First(h => h.CurrentLineNro == line && h.CurrentFloorTile.TileNumber == cell); }
+        public static bool Shown(string name) { return EngineDriver.FindActive(name) != null; }
+        public static string Text(string name) { return EngineDriver.FindActive(name)?.GetComponent<UnityEngine.UI.Text>().text; }
+        public static string Say(string key) { return LanguageManager.Instance.GetLang().getString(key); }
+        public static EntityData Unit(string name) { return Resources.Load<EntityData>("Units/" + name); }
+        public static int Amount(string resource) { return ResourcesInventory.getResourcesInventory().getResourceAmount(Resources.Load<Resource>("GameResources/" + resource)); }
     }
 }
