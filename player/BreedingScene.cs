@@ -19,11 +19,11 @@ namespace NotSoDead.Player
 
             Transform units = Ui("Units", t).transform;
             foreach (string unit in BreedingUnits)
-                Set(Prefab<SlotCreateUnit2>("SlotCreateUnit2", units, unit), "entityRelated", Resources.Load<EntityData>("Units/" + unit));
+                Set(Prefab<SlotCreateUnit2>("Prefabs/Breeding/SlotCreateUnit2", units, unit), "entityRelated", Resources.Load<EntityData>("Units/" + unit));
 
             SlotBuildingController2 building = Ui("Building", t).AddComponent<SlotBuildingController2>();
             building.slotsContainer = Ui("Slots", building.transform).transform;
-            for (int i = 1; i <= BreedingSlots; i++) Prefab<SlotBuildingUnit2>("SlotBuildingUnit2", building.slotsContainer, "Slot" + i);
+            for (int i = 1; i <= BreedingSlots; i++) Prefab<SlotBuildingUnit2>("Prefabs/Breeding/SlotBuildingUnit2", building.slotsContainer, "Slot" + i);
             Set(menu, "slotBuildingController", building);
 
             OlderBreedingLists(t);
@@ -60,7 +60,7 @@ namespace NotSoDead.Player
 
             RectTransform costs = (RectTransform)Ui("Resources", t).transform;
             foreach (string resource in BreedingResources)
-                Set(Prefab<ResourceForBreedingController>("ResourceForBreeding", costs, resource), "resourceRelated", Resources.Load<Resource>("GameResources/" + resource));
+                Set(Prefab<ResourceForBreedingController>("Prefabs/Breeding/ResourceForBreeding", costs, resource), "resourceRelated", Resources.Load<Resource>("GameResources/" + resource));
             Set(popup, "resourcesContainer", costs);
             Set(popup, "guiMaterial", Resources.Load<Material>("Prefabs/Breeding/GuiMaterial"));
             return popup;
@@ -102,14 +102,6 @@ namespace NotSoDead.Player
             ResourcesController bars = Ui("ResourcesBar", canvas).AddComponent<ResourcesController>();
             bars.resourcesContainer = bars.transform;
             bars.resourceInMMPrefab = Resources.Load<GameObject>("Prefabs/Breeding/ResourceInMM").GetComponent<ResourceInMM>();
-        }
-
-        /// <summary>A prefab instance placed in the scene under the parent, with the scene's name for it.</summary>
-        static T Prefab<T>(string prefab, Transform parent, string name) where T : Component
-        {
-            GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Breeding/" + prefab), parent);
-            go.name = name;
-            return go.GetComponent<T>();
         }
     }
 }

@@ -25,7 +25,7 @@ namespace NotSoDead.Player
             Transform slots = Ui("Slots", m).transform;
             foreach (string unit in new[] { "Zombie", "Runner", "Brute" })
             {
-                LearningStatusController slot = SchoolPrefab<LearningStatusController>("LearningStatus", slots, unit);
+                LearningStatusController slot = Prefab<LearningStatusController>("Prefabs/School/LearningStatus", slots, unit);
                 Set(slot, "entityRelated", Resources.Load<EntityData>("Units/" + unit));
                 Set(slot, "schoolPopup", popup);
             }
@@ -71,7 +71,7 @@ namespace NotSoDead.Player
             {
                 GameObject container = Ui(stat, t);
                 Transform dots = Ui("Dots", container.transform).transform;
-                for (int i = 0; i < 10; i++) SchoolPrefab<LevelDotController>("LevelDot", dots, "LevelDot");
+                for (int i = 0; i < 10; i++) Prefab<LevelDotController>("Prefabs/School/LevelDot", dots, "LevelDot");
                 Set(popup, stat + "Container", container);
                 Set(popup, stat + "DotContainer", dots);
             }
@@ -90,18 +90,11 @@ namespace NotSoDead.Player
         {
             var container = (RectTransform)Ui("Resources", parent).transform;
             foreach (string resource in new[] { "Glug", "Bones", "Brains" })
-                Set(SchoolPrefab<ResourceForWorkshopController>("ResourceTile", container, resource), "resourceRelated", Resources.Load<Resource>("GameResources/" + resource));
+                Set(Prefab<ResourceForWorkshopController>("Prefabs/School/ResourceTile", container, resource), "resourceRelated", Resources.Load<Resource>("GameResources/" + resource));
             return container;
         }
 
         /// <summary>An instance of a prefab of Prefabs/School placed in the scene, under its scene name.</summary>
-        static T SchoolPrefab<T>(string prefab, Transform parent, string name) where T : Component
-        {
-            GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/School/" + prefab), parent, false);
-            go.name = name;
-            return go.GetComponent<T>();
-        }
-
         static partial void UnitInfo(UnitInfoController info)
         {
             Transform t = info.transform;
@@ -142,7 +135,7 @@ namespace NotSoDead.Player
             foreach (GeneralImprovementType type in Enum.GetValues(typeof(GeneralImprovementType)))
                 if (type != GeneralImprovementType.None)
                 {
-                    WorkshopImprovementController item = SchoolPrefab<WorkshopImprovementController>("WorkshopImprovement", items, type.ToString());
+                    WorkshopImprovementController item = Prefab<WorkshopImprovementController>("Prefabs/School/WorkshopImprovement", items, type.ToString());
                     Set(item, "type", type);
                     Set(item, "workshopPopupController", popup);
                 }
