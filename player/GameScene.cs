@@ -221,11 +221,14 @@ namespace NotSoDead.Player
             GameObject slotsGo = Ui("SlotsDeploy", canvas.transform);
             deploy = slotsGo.AddComponent<SlotsDeployController>();
             SlotDeploy prefab = Resources.Load<SlotDeploy>("UI/SlotDeploy");
+            ToggleGroup group = slotsGo.AddComponent<ToggleGroup>();
+            group.allowSwitchOff = true;
             var slotMasks = new List<TutorialButtonMask>();
             for (int i = 0; i < 6; i++)
             {
                 SlotDeploy slot = At(Object.Instantiate(prefab, slotsGo.transform), -7.5f, 3 - i * 1.2f);
                 slot.name = "SlotDeploy" + (i + 1);
+                slot.GetComponent<Toggle>().group = group;
                 slot.transform.localScale = Vector3.one / 80f;
                 Set(slot, "controller", deploy);
                 Set(slot, "lineCanvas", canvas);

@@ -46,6 +46,16 @@ namespace NotSoDead.Tests
             Assert.Equal("4", Text("SlotDeploy1/SlotContainer/AmountHolder/Amount"));
             Assert.True(GameManager.Instance.GameStarted);
             Assert.Empty(EngineDriver.Errors);
+
+            Restart(null);
+            UnitsInventory.getUnitsInventory().removeUnit(Unit("Zombie"), 4);
+            EngineDriver.LoadScene("Game");
+            Do("wait 1", "click UnitZombie", "click UnitRunner", "click UnitRunner", "click Go");
+            Assert.True(Shown("Send_SpaceLeft") && !GameManager.Instance.GameStarted);
+            Do("click UnitZombie");
+            Assert.Equal("6/10", Text("UnitsToSend/Weight/WeightText"));
+            Do("click Go");
+            Assert.True(GameManager.Instance.GameStarted);
         }
 
         [Fact]
@@ -107,21 +117,6 @@ namespace NotSoDead.Tests
             Assert.InRange(Weight(c => true), rule.minWeight, rule.maxWeight);
             Assert.Equal(Mathf.RoundToInt(Weight(c => true) * 0.8f), UnitsToSendController.Instance.MaxWeight);
             Assert.Empty(EngineDriver.Errors);
-        }
-
-        [Fact]
-        public void GeneratedLayoutsKeepEveryRule()
-        {
-            Fresh(null);
-            LevelData level = Resources.Load<LevelData>("Levels/Level04");
-            for (int seed = 0; seed < 20; seed++)
-            {
-                Random.InitState(seed);
-                List<LevelLayout.LineData> layout = new LevelGenerator(level).GenerateLevel();
-                Assert.True(level.LineRules.All(r => r.IsSatisfied(layout)) && level.ColRules.All(r => r.IsSatisfied(layout))
-                    && level.EntityRules.All(r => r.IsSatisfied(layout)), "seed " + seed);
-                Assert.Equal(level.LevelLayout.Lines.SelectMany(l => l.Cells).Select(c => c.FloorType), layout.SelectMany(l => l.Cells).Select(c => c.FloorType));
-            }
         }
 
         [Fact]

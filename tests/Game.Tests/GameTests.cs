@@ -18,12 +18,12 @@ namespace NotSoDead.Tests
         static int Flags() { return Object.FindObjectsOfType<ZombieDropFlag>().Count(f => f.transform.Find("Flag").gameObject.activeSelf); }
 
         [Fact]
-        public void Job9_ALineAHumanOrADragDeploysTheSelectedUnitAndAnIdleSlotGetsTheArrow()
+        public void Job9_ALineAHumanOrADragDeploysTheSelectedUnitAndAnEmptiedSlotHandsOnToTheNext()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             SlotsDeployController deploy = GameManager.Instance.SlotsController;
             Assert.Equal("SlotDeploy1", deploy.Selected.name);
-            Do("click LineButton5", "mouse Soldier(Clone)#1", "drag SlotDeploy2 LineButton4");
+            Do("click SlotDeploy2", "click SlotDeploy1", "click LineButton5", "mouse Soldier(Clone)#1", "drag SlotDeploy2 LineButton4");
             var zombies = Entity.findAllZombies();
             Assert.Equal(new[] { ("Zombie", 1), ("Runner", 4), ("Zombie", 5) }, zombies.Select(z => (z.PrefabName, z.CurrentLineNro)).OrderBy(z => z.Item2));
             UnitImprovement level = GameProgress.getGameProgress().getUnitImprovementByLevel(Unit("Zombie"), GameProgress.getGameProgress().getUnitLevelNro(Unit("Zombie")));
@@ -31,10 +31,10 @@ namespace NotSoDead.Tests
             Assert.Equal((2, 1, 3), (InSlot("SlotDeploy1"), InSlot("SlotDeploy2"), GameManager.Instance.UnitsDeployed));
             Assert.Equal(4, UnitsInventory.getUnitsInventory().getUnitDetailFor(Unit("Zombie")).Quantity);
 
-            Do("click LineButton4", "wait 6");
-            Assert.True(Shown("SlotDeploy1/IndicatorPoint/ClickThisIndicator(Clone)"));
-            Do("click LineButton3");
-            Assert.Equal(LanguageManager.Instance.GetLang().getString("Deploy_HaveToSelectUnit"), EngineDriver.FindActive("Message").GetComponent<Text>().text);
+            Do("click LineButton4", "wait 0.1", "click LineButton3");
+            Assert.Equal(("Zombie", 1), (Entity.findAllZombies().Single(z => z.CurrentLineNro == 3).PrefabName, InSlot("SlotDeploy1")));
+            Do("click LineButton2", "wait 0.1", "click LineButton3");
+            Assert.Equal(Say("Deploy_HaveToSelectUnit"), Text("Message"));
             Assert.Empty(EngineDriver.Errors);
         }
 
@@ -46,17 +46,19 @@ namespace NotSoDead.Tests
             ResourcesInventory resources = ResourcesInventory.getResourcesInventory();
             Resource bones = Resources.Load<Resource>("GameResources/Bones");
             int before = resources.getResourceAmount(bones);
-            Random.InitState(1);
+            Random.InitState(22); // rolls 0.22 (the shooter's Bones, under 30%), then 0.27: over the 20% drop chance
+            Kill(Human(5, 9));
+            Random.InitState(62); // rolls 0.12 (Bones), then 0.01: a drop, then 0.10: under the 20% double drop chance
             Kill(Human(1, 9));
             Kill(Human(4, 8));
             Assert.Equal(1, Flags());
             Do("wait 3");
             Assert.Equal(4, InSlot("SlotDeploy2"));
-            Assert.True(resources.getResourceAmount(bones) > before);
+            Assert.Equal(before + 2, resources.getResourceAmount(bones));
             Assert.Empty(EngineDriver.Errors);
             Restart(null);
             Persister.LoadGameData();
-            Assert.True(Amount("Bones") > before);
+            Assert.Equal(before + 2, Amount("Bones"));
             Assert.Equal(4, UnitsInventory.getUnitsInventory().getUnitDetailFor(Unit("Runner")).Quantity);
         }
 

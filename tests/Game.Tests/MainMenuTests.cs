@@ -37,7 +37,7 @@ namespace NotSoDead.Tests
             UnitsInventory units = UnitsInventory.getUnitsInventory();
             foreach (UnitDetail unit in units.UnitDetails.ToArray()) units.removeUnit(unit.EntityDataRelated, unit.Quantity);
             Do("click AllLevels/Level 1Btn", "wait 1");
-            Assert.Equal("No tienes zombis para enviar", EngineDriver.FindActive("Message").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("Aún queda espacio en el escuadrón: añade más zombis", Text("Message"));
             Assert.False(PlayerPrefs.HasKey("LevelSelected"));
             Do("key Escape");
             Assert.True(EngineDriver.QuitRequested);
@@ -51,7 +51,7 @@ namespace NotSoDead.Tests
             Do("wait 1", "click SettingsBtn", "wait 1", "set MusicSlider 0.25", "click LanguageBtn", "click EnglishBtn");
             FMODUnity.RuntimeManager.GetBus("bus:/Music").getVolume(out float volume);
             Assert.Equal(0.25f, volume);
-            Assert.Contains("music\t0.25", File.ReadAllText(Path.Combine(DataPath, "playerprefs.txt")));
+            Assert.Equal(0.25f, PlayerPrefs.GetFloat("music"));
             Assert.Equal("Settings", EngineDriver.FindActive("SettingsMenu/Title").GetComponent<UnityEngine.UI.Text>().text);
             Do("click ResetBtn");
             Assert.Equal("Proto splash", EngineDriver.ActiveScene);

@@ -1048,8 +1048,8 @@ public class Entity : MonoBehaviour {
 			float percenaccu = 0;
 			int multiplier = GameProgress.getGameProgress ().calcDropPercentage ();
 			int doubleDropPerc = GameProgress.getGameProgress ().calcMultiDropPercentage ();
-			int doubleChance = (Random.value < doubleDropPerc ? 2 : 1);
-			if (toDropChance < multiplier) {
+			int doubleChance = (Random.value * 100 < doubleDropPerc ? 2 : 1);
+			if (toDropChance * 100 < multiplier) {
 				for (int i = 0; i < doubleChance; i++) {
 					foreach (ResourceDropDetail rd in ResourcesDropped) {
 						percenaccu += rd.DropPercentage;

@@ -217,7 +217,7 @@ public class UnitsToSendController :
             {
                 if(ld.FixedUnits.Count <= i) //no es zombie fijo
                 {
-                    if (slotSet.ZombieEntity != null && Weight + slotSet.ZombieEntity.Weight <= MaxWeight)
+                    if (slotSet.ZombieEntity != null && slotsUnitCreated.Exists(slotUnitCreated => slotUnitCreated.entityRelated == slotSet.ZombieEntity && slotUnitCreated.Amount > 0) && Weight + slotSet.ZombieEntity.Weight <= MaxWeight)
                     {
                         return true;
                     }
