@@ -12,7 +12,7 @@ namespace NotSoDead.Player
         static readonly string[] BreedingResources = { "Glug", "Bones", "Brains" };
         const int BreedingSlots = 3;   // SlotAmountBreeding's highest level
 
-        static partial void BreedingMenu(BreedingMenuController menu)
+        static void BreedingMenu(BreedingMenuController menu)
         {
             Transform t = menu.transform;
             Set(menu, "titleTxt", Label("Title", t));
@@ -87,7 +87,7 @@ namespace NotSoDead.Player
             created.slotCreatedUnitPrefab = Resources.Load<GameObject>("Prefabs/Breeding/SlotUnitCreated").GetComponent<SlotUnitCreated>();
         }
 
-        static partial void GlugAndResources(StartMenuController start, Transform canvas)
+        static void GlugAndResources(StartMenuController start, Transform canvas)
         {
             GlugMachineController glug = Ui("GlugMachine", start.transform).AddComponent<GlugMachineController>();
             Set(glug, "titleTxt", Label("Title", glug.transform));

@@ -7,13 +7,6 @@ namespace NotSoDead.Player
 {
     public static partial class Scenes
     {
-        // The menus' contents written by other issues (each compiles away until written).
-        static partial void SchoolMenu(SchoolMenuController menu);                        // player/SchoolScene.cs (issue 18)
-        static partial void WorkshopMenu(MenuController menu);                            // player/SchoolScene.cs (issue 18)
-        static partial void UnitInfo(UnitInfoController info);                            // player/SchoolScene.cs (issue 18)
-        static partial void BreedingMenu(BreedingMenuController menu);                    // player/BreedingScene.cs (issue 19)
-        static partial void GlugAndResources(StartMenuController start, Transform canvas); // player/BreedingScene.cs (issue 19)
-
         static void MainMenu()
         {
             Camera();

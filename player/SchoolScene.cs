@@ -10,7 +10,7 @@ namespace NotSoDead.Player
     /// <summary>MainMenu's school and workshop menus and the unit info panel (issue 18): their contents, as the scene file holds them.</summary>
     public static partial class Scenes
     {
-        static partial void SchoolMenu(SchoolMenuController menu)
+        static void SchoolMenu(SchoolMenuController menu)
         {
             Transform m = menu.transform;
             Set(menu, "titleTxt", Label("Title", m));
@@ -94,8 +94,8 @@ namespace NotSoDead.Player
             return container;
         }
 
-        /// <summary>An instance of a prefab of Prefabs/School placed in the scene, under its scene name.</summary>
-        static partial void UnitInfo(UnitInfoController info)
+        /// <summary>The unit info popup: its texts, attribute containers and element sprites.</summary>
+        static void UnitInfo(UnitInfoController info)
         {
             Transform t = info.transform;
             Set(info, "mask", Img("Mask", t, "popup_mask").gameObject);
@@ -118,7 +118,7 @@ namespace NotSoDead.Player
             Set(info, "schoolPopUp", SchoolPopup(t.parent.Find("SchoolMenu")));
         }
 
-        static partial void WorkshopMenu(MenuController menu)
+        static void WorkshopMenu(MenuController menu)
         {
             Transform m = menu.transform;
             GameObject mask = Img("PopupMask", m, "popup_mask", false).gameObject;

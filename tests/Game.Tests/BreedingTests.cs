@@ -49,7 +49,7 @@ namespace NotSoDead.Tests
             Fresh("MainMenu");
             UnitLocks.getUnitLocks().unlock(Resources.Load<EntityData>("Units/Brute"));
             Do("wait 1", "click BreedingBtn", "wait 1", "click Zombie/BuildBtn", "click PlusBtn");
-            Assert.Equal(("04", "10"), (Text("BreedingPopup/BuildAmount"), Text("BreedingPopup/Amount/Max")));
+            Assert.Equal(("04", "10", "10"), (Text("BreedingPopup/BuildAmount"), Text("BreedingPopup/Amount/Max"), Text("Zombie/Amount/Max")));
             Do("click BreedBtn", "click Runner/BuildBtn", "click BreedBtn", "click Zombie/BuildBtn");
             Assert.Equal(("01", "10/0"), (Text("BreedingPopup/BuildAmount"), Text("Resources/Glug/ToSpend")));
             Do("click BreedBtn", "click CloseBtn", "click Brute/BuildBtn");

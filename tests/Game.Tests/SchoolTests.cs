@@ -80,11 +80,17 @@ namespace NotSoDead.Tests
                 Do("click " + type + "/UpdateBtn", "click BuyBtn");
             Assert.Equal((20, 4), (Amount("Glug"), Amount("Brains")));
             Assert.False(Interactable("SlotAmountBreeding/UpdateBtn"));
+            Do("wait 1", "click BackBtn", "wait 1", "click BreedingBtn", "wait 1");
+            SlotBuildingUnit2 third = EngineDriver.FindActive("Slot3").GetComponent<SlotBuildingUnit2>();
+            Assert.True(third.Locked);
 
             SleepFor(School.Instance.getGeneralImprovementByTypeAndLevel(GeneralImprovementType.Autoloot, 1));
             Do("wait 10");
             Assert.Equal((3, 6, 30, 12, 40, true), (progress.calcBreedingSlotAmount(), progress.calcDeploySlotAmount(), progress.calcUnitLimit(),
                 progress.calcUnitInGameLimit(), progress.calcDropPercentage(), progress.hasAutoLoot()));
+            Do("click BackBtn", "wait 1", "click BreedingBtn", "wait 1");
+            Assert.False(third.Locked);
+            Do("click BackBtn", "wait 1", "click WorkshopBtn", "wait 1");
             Assert.Equal(("+1", Say("Slot_Breed_description").Replace("@1", "3")), (Text("SlotAmountBreeding/ExtraValue"), Text("SlotAmountBreeding/Description")));
             Assert.False(Interactable("SlotAmountBreeding/UpdateBtn"));
         }

@@ -82,8 +82,10 @@ namespace NotSoDead.Tests
             Do("click SlotDeploy1", "click LineButton3");
             Until(() => bunker.HP < 40, 8);
             Assert.Equal(new[] { bunker.HP, bunker.HP }, new[] { top.HP, bottom.HP });
+            Hit(top, 1, Resources.Load<StateData>("States/Burning"));
             Hit(top, 50, Resources.Load<StateData>("States/Frost"));
             Assert.True(bunker.isDead() && bottom.isDead());
+            Until(() => bunker == null && top == null, 4);
             Assert.Empty(EngineDriver.Errors);
         }
 
@@ -93,10 +95,10 @@ namespace NotSoDead.Tests
             Play("Level06");
             Entity walker = One<WallWalkerController>().GetComponent<Entity>();
             Entity wall = walker.Shield;
-            Hit(walker, 10);
+            Hit(walker, 10, Resources.Load<StateData>("States/Paralized"));
             Assert.Equal((14, 5), (walker.HP, wall.HP));
             Assert.True(walker.GetComponent<Animator>().GetBool("Wall"));
-            Hit(walker, 10);
+            Hit(walker, 10, Resources.Load<StateData>("States/Frost"));
             Assert.Equal(14, walker.HP);
             Assert.False(walker.GetComponent<Animator>().GetBool("Wall"));
 

@@ -98,7 +98,7 @@ public class SlotCreateUnit2 : MonoBehaviour, UnitSuscriptor.IUnitCreationFinish
             if (!UnitLocks.getUnitLocks().isLocked(entityRelated)) {
 
                 UnitDetail unitCreated = this.unitsInventory.getUnitDetailFor(entityRelated);
-                this.MaxNro = GameProgress.getGameProgress().calcUnitLimit();
+                this.MaxNro = GameProgress.getGameProgress().calcBreedingLimit();
                 this.BuiltNro = unitCreated.Quantity;
 
                 amountBackgroundImg.color = buildBtn.colors.normalColor;

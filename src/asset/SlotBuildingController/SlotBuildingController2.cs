@@ -68,7 +68,7 @@ public class SlotBuildingController2 : MonoBehaviour, UnitSuscriptor.IUnitCreati
             {
                 if (i < slotsToSet)
                 {
-                    slots[i].SetEmpty();
+                    slots[i].SetUnlocked();
                 }
                 else
                 {

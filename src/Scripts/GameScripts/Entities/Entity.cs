@@ -828,7 +828,7 @@ public class Entity : MonoBehaviour {
 		if (effect == stateEffect) {
 			stateEffect = null;
 			effect.EndEffect ();
-			if (controller != null) controller.RemoveState (effect.State);
+			controller.RemoveState (effect.State);
 		}
 	}
 
@@ -939,7 +939,7 @@ public class Entity : MonoBehaviour {
 	protected void manageStatus(StateData statusSet) {
 		if (stateEffect == null) {
 			stateEffect = StateEffect.CreateEffect (statusSet, this);
-			if (controller != null) controller.SetState (statusSet);
+			controller.SetState (statusSet);
 		} else {
 			if (stateEffect == statusSet) {
 				stateEffect.ResetEffect ();
