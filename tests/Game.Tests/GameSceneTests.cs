@@ -22,7 +22,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job6_UnitsAreSentWithinTheWeightCapAndOnlyWhenTheSquadIsFull()
+        public void Job6_UnitsAreSentWithinTheWeightCapOnceTheSquadIsFullOrEveryOwnedUnitIsChosen()
         {
             StartLevel("Level01");
             Do("click Go");
