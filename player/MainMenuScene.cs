@@ -90,16 +90,15 @@ namespace NotSoDead.Player
                 Button tile = Btn(key + "Btn", region.transform, region, "SelectRegion", key.ToString());
                 RegionController controller = tile.gameObject.AddComponent<RegionController>();
                 Set(controller, "keyRegionName", key);
-                Text name = Label("RegionName", tile.transform);
-                Set(controller, "incompleteRegionNameTxt", name);
-                Set(controller, "completeregionNameTxt", name);
                 GameObject incomplete = Ui("Incomplete", tile.transform);
+                Set(controller, "incompleteRegionNameTxt", Label("RegionName", incomplete.transform));
                 Set(controller, "incompleteGO", incomplete);
                 Set(controller, "completeLabelTxt", Label("CompleteLabel", incomplete.transform));
                 Set(controller, "levelsCompletedTxt", Label("LevelsCompleted", incomplete.transform));
                 Image stars = Img("Completed", tile.transform, "RegionStars");
                 Set(controller, "completedGO", stars.gameObject);
                 Set(controller, "completedBackgroundImg", stars);
+                Set(controller, "completeregionNameTxt", Label("RegionName", stars.transform));
                 Set(controller, "starsCompletedTxt", Label("StarsCompleted", stars.transform));
                 Set(controller, "lockedGO", Img("Locked", tile.transform, "RegionLocked", false).gameObject);
                 Set(controller, "incompleteStarsSpr", EngineDriver.Placeholder("RegionStarsIncomplete"));

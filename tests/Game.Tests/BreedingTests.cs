@@ -28,6 +28,19 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
+        public void ABatchDoneBeforeANewStartLeavesTheFirstSlotToTheBatchStillBreeding()
+        {
+            Fresh("MainMenu");
+            Do("wait 1", "click BreedingBtn", "wait 1", "click Zombie/BuildBtn", "click MinusBtn", "click MinusBtn", "click MinusBtn", "click BreedBtn",
+               "click Runner/BuildBtn", "click BreedBtn");
+            Thread.Sleep(2100);
+            Restart("MainMenu");
+            Do("click BreedingBtn");
+            Assert.Equal("6", Text("Slot1/Amount/Building"));
+            Assert.True(EngineDriver.FindActive("Slot2").GetComponent<SlotBuildingUnit2>().IsEmpty());
+        }
+
+        [Fact]
         public void GlugCollectedTwiceIsAddedSavedAndShownOnTheBar()
         {
             Fresh("MainMenu");

@@ -30,6 +30,21 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
+        public void BackToUnitSendingTheLevelMenuOpensAndAPassedRegionShowsItsNameBesideItsStars()
+        {
+            Fresh(null);
+            foreach (LevelData level in LevelData.getLevelsForZone(KeyRegionName.GUERRILLA)) level.LevelProgress.ObjectivesDone = 1;
+            PassData.createPassData("ExitToUnitSend");
+            EngineDriver.LoadScene("MainMenu");
+            Do("wait 1");
+            Assert.True(Shown("LevelMenu") && !Shown("StartMenu"));
+            Assert.Null(Find<PassData>());
+            Do("click RegionBtn", "wait 1");
+            Assert.Equal((Say("Warzone"), "07/21"), (Text("GUERRILLABtn/Completed/RegionName"), Text("GUERRILLABtn/Completed/StarsCompleted")));
+            Assert.Empty(EngineDriver.Errors);
+        }
+
+        [Fact]
         public void TheOlderLevelListRefusesWithoutZombiesAndEscapeOnTheStartMenuQuits()
         {
             Fresh("MainMenu");

@@ -19,7 +19,10 @@ namespace NotSoDead.Tests
             Fresh("MainMenu");
             Do("click SchoolBtn");
             Assert.Equal(Say("School_Status_Locked"), Text("Brute/Status/StatusTxt"));
-            Do("click Zombie/Neutral", "click StudyBtn");
+            Do("click Brute/InfoBtn");
+            Assert.Equal(("Brute", "1"), (Text("UnitInfo/nameTxt"), Text("UnitInfo/levelTxt")));
+            Assert.False(Interactable("ImproveBtn"));
+            Do("click UnitInfo/CloseBtn", "click Zombie/Neutral", "click StudyBtn");
             Assert.Equal((80, 18), (Amount("Glug"), Amount("Bones")));
             Assert.Equal(Say("School_Status_Learning"), Text("Zombie/Status/StatusTxt"));
             Assert.NotNull(EngineDriver.FindActive("Zombie/CancelBtn"));

@@ -36,6 +36,7 @@ public class SlotBuildingController2 : MonoBehaviour, UnitSuscriptor.IUnitCreati
             {
                 // Creación unidad terminada pero apagada -> Terminar creación
                 StartCoroutine(uInventory.checkUnitCreated(0f, entityData));
+                continue;
             }
             else
             {

@@ -65,7 +65,7 @@ public class RegionController: MonoBehaviour {
 				// hide incomplete stats
 				incompleteGO.SetActive(false);
 				// write name
-				incompleteRegionNameTxt.text = zoneName;
+				completeregionNameTxt.text = zoneName;
 				// get stars stats
 				if (stars < completedLevels) {
 					completedBackgroundImg.sprite = incompleteStarsSpr;

@@ -43,7 +43,7 @@ public class MasterMenuController : MonoBehaviour
             }
             else if (passData.name == "ExitToUnitSend")
             {
-                Menues.Find(obj => false).Activate();
+                Menues.Find(obj => obj as LevelMenuController != null).Activate();
             }
             Destroy(passData.gameObject);
         }

@@ -93,13 +93,17 @@ public class School
         return maximunIm;
     }
     /// <summary>
-    /// Devuelve el nivel de entrenamiento superior al actual, si es nulo es que se llego al máximo.
+    /// Devuelve el nivel de entrenamiento superior al actual, si es nulo es que se llego al máximo o que no hay nivel terminado.
     /// </summary>
     /// <param name="entity"></param>
     /// <returns></returns>
     public UnitImprovement getNextUnitImprovementByEntity(EntityData entity)
     {
         UnitImprovement current = this.getCurrentUnitImprovementByEntity(entity);
+        if (current == null)
+        {
+            return null;
+        }
         List<UnitImprovement> improvements = getAllUnitsImprovements();
         var nextLevel = current.Level;
         foreach (UnitImprovement im in improvements)
