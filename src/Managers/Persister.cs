@@ -77,7 +77,7 @@ public class Persister {
         {
             xml.Load(path);
             XmlElement root = xml.DocumentElement;
-            root.InnerXml = EncrypterDecrypter.Decrypt(root.InnerText);
+            root.InnerText = EncrypterDecrypter.Decrypt(root.InnerText);
             return root.InnerText;
         }
         else

@@ -89,7 +89,7 @@ public class UnitLocks : ScriptableObject {
     public bool isLocked(EntityData entity) {
         return entities.Find(obj => {
             return obj.EntityDataRelated == entity;
-        }).IsLocked;
+        })?.IsLocked ?? true;
     }
 
     public List<ResourceDetail> getCost(EntityData entity) {

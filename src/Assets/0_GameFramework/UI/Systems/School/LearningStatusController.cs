@@ -151,17 +151,17 @@ public class LearningStatusController : MonoBehaviour, ImprovementSuscriptor.IUn
                 break;
             case Element.ELECTRIC:
                 this.improveBtn = this.electricContainerImg.GetComponent<Button>();
-				this.backgroundImg = neutralContainerImg;
+				this.backgroundImg = electricContainerImg;
 				this.electricContainerImg.gameObject.SetActive(true);
                 break;
             case Element.FIRE:
                 this.improveBtn = this.fireContainerImg.GetComponent<Button>();
-				this.backgroundImg = neutralContainerImg;
+				this.backgroundImg = fireContainerImg;
 				this.fireContainerImg.gameObject.SetActive(true);
                 break;
             case Element.ICE:
                 this.improveBtn = this.iceContainerImg.GetComponent<Button>();
-				this.backgroundImg = neutralContainerImg;
+				this.backgroundImg = iceContainerImg;
 				this.iceContainerImg.gameObject.SetActive(true);
                 break;
         }
@@ -219,6 +219,8 @@ public class LearningStatusController : MonoBehaviour, ImprovementSuscriptor.IUn
         }
 
         this.icon.GetComponent<Canvas>().overrideSorting = false;
+        this.improveBtn.interactable = true;
+        this.locked = false;
 
         if (nextUnitImprovement == null)
         {

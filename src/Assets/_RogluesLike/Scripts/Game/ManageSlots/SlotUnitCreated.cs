@@ -232,6 +232,7 @@ public class SlotUnitCreated : MonoBehaviour, ImprovementSuscriptor.IUnitImprove
         }
         else
         {
+            icon.enabled = true;
             icon.sprite = imageRefRectTransform.GetComponent<Image>().sprite;
             GUIUtils.copyRectTransform(imageRefRectTransform, icon.rectTransform);
 
