@@ -1,6 +1,6 @@
 // Stand-in for the FMOD Studio for Unity plug-in (FMOD, FMOD.Studio, FMODUnity): not FMOD's code. There is
-// no sound device: buses keep their volume, event instances keep their parameters and started state, and
-// one-shots are recorded.
+// no sound device: buses keep their volume, event instances keep their parameters and started state until
+// released, and one-shots are recorded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,6 +26,8 @@ namespace FMOD.Studio
         internal EventState state;
         public RESULT start() { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.playing = true; return RESULT.OK; }
         public RESULT stop(STOP_MODE mode) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.playing = false; return RESULT.OK; }
+        /// <summary>Frees the instance (FMOD frees it once it has stopped; nothing plays here, so at once).</summary>
+        public RESULT release() { if (state == null) return RESULT.ERR_INVALID_HANDLE; FMODUnity.RuntimeManager.instances.Remove(state); return RESULT.OK; }
         public RESULT setParameterValue(string name, float value) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.parameters[name] = value; return RESULT.OK; }
         public RESULT getParameterValue(string name, out float value)
         {

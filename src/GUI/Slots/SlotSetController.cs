@@ -316,7 +316,8 @@ public class SlotSet : MonoBehaviour,
             currentEntityImg = entityIconImg.GetComponent<RectTransform>();
         }
         currentEntityImg.anchoredPosition = Vector2.zero;
-        currentEntityImg.GetComponent<Canvas>().sortingOrder = 1;
+        entityIconImg.GetComponent<Canvas>().sortingOrder = 1;
+        entityIconSelectedImg.GetComponent<Canvas>().sortingOrder = 1;
         GetComponentInChildren<Toggle>().isOn = true;
         if(this.slotSetDraggedOver != null && this.slotSetDraggedOver != this) {
             if (slotSetDraggedOver.Locked) {

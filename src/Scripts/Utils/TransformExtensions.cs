@@ -31,7 +31,7 @@ namespace General.Extensions
             while (queue.Count > 0)
             {
                 Transform current = queue.Dequeue();
-                if (current.name == name)
+                if (current != parent && current.name == name)
                 {
                     return current;
                 }

@@ -20,4 +20,9 @@ public class DalvoBexLogo : MonoBehaviour
     {
         logoMusicEventInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
     }
+
+    void OnDestroy()
+    {
+        logoMusicEventInstance.release();
+    }
 }

@@ -26,7 +26,7 @@ public class LoadingPanelController : MonoBehaviour {
     {
         if (instance != null)
         {
-            Destroy(instance);
+            Destroy(instance.gameObject);
         }
 
         instance = Instantiate<LoadingPanelController>(Resources.Load<LoadingPanelController>("LoadingPanel"));

@@ -66,7 +66,7 @@ public class SlotUnitCreatedDraggable : SlotUnitCreated, IBeginDragHandler, IDra
         set
         {
             base.Locked = value;
-            draggable = !Locked;
+            draggable = Amount > 0 && !Locked;
         }
     }
 

@@ -355,6 +355,10 @@ public class UnitsToSendController :
                             zomAmount = (MaxWeight - TotalUnitWeightToSend) / unitDetToSend.EntityDataRelated.Weight;
                         } 
                     }
+                    if (zomAmount <= 0)
+                    {
+                        continue;
+                    }
 
                     slotsSetController.Slots[index++].setUnitDetail(new UnitDetail(unitDetToSend.EntityDataRelated, zomAmount), false);
                     TotalUnitsToSend += zomAmount;
