@@ -152,7 +152,7 @@ namespace NotSoDead.Player
         static Slider Sld(string name, Transform parent, Object target, string method)
         {
             Slider slider = Ui(name, parent).AddComponent<Slider>();
-            slider.m_Value = 1f;
+            Set(slider, "m_Value", 1f);
             Listen(slider.onValueChanged, target, method);
             return slider;
         }
