@@ -134,5 +134,26 @@ namespace NotSoDead.Tests
             lines[2].maxWeight = 1;
             Assert.Null(new LevelGenerator(first.LevelLayout, cols, lines, ArrayUtils.Clone(level.EntityRules)).GenerateLevel());
         }
+
+        [Fact]
+        public void Job8_AnEntityRuleCountsOnlyItsOwnHumansKeepsOneItNeedsAndFollowsTheCellsItIsGiven()
+        {
+            Fresh(null);
+            LevelData level = Resources.Load<LevelData>("Levels/Level04");
+            EntityRule rule = (EntityRule)level.EntityRules[0].Clone();
+            var lines = ArrayUtils.Clone(level.LevelLayout.Lines);
+            Entity soldier = rule.possibleEntities[0].entity, shooter = rule.possibleEntities[1].entity;
+            lines[0].Cells[5].Enemy = soldier;
+            lines[0].Cells[6].Enemy = shooter;
+            lines[1].Cells[5].Enemy = Resources.Load<Entity>("Humans/Karateka"); // a human another rule on these cells may place
+            Assert.Equal(new[] { 1, 1, 0 }, rule.GetEntitiesAmount(lines).Values);
+            Assert.Equal(new[] { lines[0].Cells[5] }, rule.GetCellsThatBreakConstraint(lines)); // one soldier, under its minimum
+            Assert.Contains(rule.GetBestPossibleEntityForCell(lines, lines[1].Cells[5]), rule.possibleEntities.Select(p => p.entity));
+            Assert.Equal(shooter, rule.GetBestPossibleEntityForCell(lines, lines[0].Cells[6])); // the only shooter stays
+
+            rule.SetCellOn(0, 0, true);
+            lines[0].Cells[0].Enemy = soldier;
+            Assert.Equal(7, rule.GetWeight(lines));
+        }
     }
 }

@@ -520,6 +520,7 @@ public class LevelGenerator
             {
                 if (!rule.IsSatisfied(newLevelLayout))
                 {
+                    cellData.Enemy = originalEnemy;
                     cellsAssigned.Remove(cell);
                     return false;
                 }
@@ -528,6 +529,7 @@ public class LevelGenerator
             {
                 if (!rule.IsSatisfied(newLevelLayout, false))
                 {
+                    cellData.Enemy = originalEnemy;
                     cellsAssigned.Remove(cell);
                     return false;
                 }

@@ -191,6 +191,7 @@ public class LevelData : ScriptableObject
         fixedUnits.Clear();
         fixedUnits = ArrayUtils.Clone(otherLevelData.fixedUnits);
         IsProcedural = otherLevelData.IsProcedural;
+        enemyWeightPercentage = otherLevelData.enemyWeightPercentage;
         colRules.Clear();
         colRules = ArrayUtils.Clone(otherLevelData.colRules);
         lineRules.Clear();

@@ -10,7 +10,7 @@ public class ColRule : IRule, ICloneable
     [SerializeField]
     private string name;
     public int minWeight;
-    [Range(1, 11)]
+    [Range(1, 10)]
     public int colNo = 1;
     public int maxWeight = 10;
 

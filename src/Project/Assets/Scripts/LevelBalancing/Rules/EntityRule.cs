@@ -43,6 +43,7 @@ public class EntityRule : IRule, ICloneable
         public object Clone()
         {
             var newEntity = new EntityRuleConstraint(entity, minAmount, maxAmount);
+            newEntity.attackPatern = attackPatern;
             return newEntity;
         }
     }
@@ -233,7 +234,7 @@ public class EntityRule : IRule, ICloneable
 
         cells.ForEach(cell =>
         {
-            if (cell.Enemy != null)
+            if (cell.Enemy != null && possibleEntities.Exists(constraint => constraint.entity == cell.Enemy))
             {
                 currentWeight += cell.Enemy.Weight;
                 entitiesAmount[cell.Enemy]++;
@@ -320,7 +321,7 @@ public class EntityRule : IRule, ICloneable
 
         cells.ForEach(cell =>
         {
-            if (cell.Enemy != null)
+            if (cell.Enemy != null && possibleEntities.Exists(constraint => constraint.entity == cell.Enemy))
             {
                 entitiesAmount[cell.Enemy]++;
             }
@@ -337,11 +338,11 @@ public class EntityRule : IRule, ICloneable
         var entitiesAmount = GetEntitiesAmount(lines);
         var bestPossibleEntities = new List<Entity>(possibleEntities.Count);
 
-        if (cell.Enemy != null)
+        if (cell.Enemy != null && possibleEntities.Exists(constraint => constraint.entity == cell.Enemy))
         {
             var entityAmount = entitiesAmount[cell.Enemy];
             var entityConstraint = possibleEntities.Find(constraint => constraint.entity == cell.Enemy);
-            var tooSatisfied = entityConstraint.minAmount > entityAmount - 1 && entityConstraint.maxAmount < entityAmount - 1;
+            var tooSatisfied = entityConstraint.minAmount > entityAmount - 1 && entityConstraint.maxAmount > entityAmount - 1;
             if (tooSatisfied)
             {
                 return cell.Enemy;
@@ -378,6 +379,7 @@ public class EntityRule : IRule, ICloneable
 
     public void SetCellOn(Cell cell, bool on)
     {
+        lastLines = lastLines2 = null;
         if (HasCell(cell))
         {
             if (!on)
@@ -396,6 +398,7 @@ public class EntityRule : IRule, ICloneable
 
     public void SetCellOn(int lineNo, int colNo, bool on)
     {
+        lastLines = lastLines2 = null;
         if (HasCell(lineNo, colNo))
         {
             if (!on)
@@ -429,6 +432,7 @@ public class EntityRule : IRule, ICloneable
 
     public void RemoveCell(int lineNo, int colNo)
     {
+        lastLines = lastLines2 = null;
         cellsUsed.RemoveAll(cellUsed => cellUsed.lineNro == lineNo && cellUsed.cellNro == colNo);
     }
 
