@@ -90,6 +90,27 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
+        public void Job12_AReplayKeepsTheBestTimeAndTheStarsOfTheBestRun()
+        {
+            Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
+            Do("click LineButton5", "wait 1");
+            Kill(Human(3, 9));
+            Kill(Human(1, 9));
+            LevelProgress progress = ConquestProgress.Instance.GetLevelProgress("Level02");
+            float best = progress.BestTime;
+            Do("wait 3", "mouse RewardBox(Clone)", "wait 4", "click Retry", "wait 1", "click Go", "click HideObjectives", "click LineButton5", "wait 5");
+            Kill(Human(2, 8));
+            Kill(Human(3, 9));
+            Kill(Human(1, 9));
+            Assert.True(GameManager.Instance.IsFinished);
+            Assert.Empty(EngineDriver.Errors);
+            Restart(null);
+            Persister.LoadGameData();
+            progress = ConquestProgress.Instance.GetLevelProgress("Level02");
+            Assert.Equal((best, 4), (progress.BestTime, progress.ObjectivesDone));
+        }
+
+        [Fact]
         public void Job12_NoUnitsLeftIsADefeatAndRetryBringsBackTheSameUnits()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
@@ -174,6 +195,7 @@ namespace NotSoDead.Tests
         {
             Play("Level03");
             Assert.True(Objective(ObjectiveType.ZOMBIE_COMBINATION).Passed);
+            Assert.Empty(Objective(ObjectiveType.DESTROY_ORDER).Entities);
             Do("click LineButton1");
             Kill(Human(3, 9));
             Assert.False(Objective(ObjectiveType.DESTROY_ORDER).Passed);

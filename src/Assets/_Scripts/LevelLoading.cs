@@ -110,7 +110,7 @@ public class LevelLoading : MonoBehaviour {
 				floorTile = currentLine.Tiles[tileNro];
 				random = UnityEngine.Random.Range(0, summedPriority);
 				priorityToSum = iterator = 0;
-				while (random > priorityToSum) {
+				while (random >= priorityToSum) {
 					priorityToSum += leastPriority - possibleTiles[iterator].AppereancePriority;
 					currentTileData = possibleTiles[iterator];
 					iterator++;

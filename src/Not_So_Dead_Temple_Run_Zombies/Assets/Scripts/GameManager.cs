@@ -439,9 +439,9 @@ public class GameManager : MonoBehaviour {
 
 	private void SaveLevelProgress (int objectivesDone) {
 		LevelProgress levelProgress = levelLoading.LevelSelected.LevelProgress;
-		levelProgress.BestTime = TimeEventsManager.Instance.TimePlayed;
+		levelProgress.BestTime = Mathf.Min (TimeEventsManager.Instance.TimePlayed, levelProgress.BestTime);
 		levelProgress.MinUnitsUsed = Mathf.Min (unitsDeployed, levelProgress.MinUnitsUsed > 0 ? levelProgress.MinUnitsUsed : 10000);
-		levelProgress.ObjectivesDone = objectivesDone;
+		levelProgress.ObjectivesDone = Mathf.Max (objectivesDone, levelProgress.ObjectivesDone);
 		levelProgress.TotalTimePlayed += TimeEventsManager.Instance.TimePlayed;
 		levelProgress.TotalUnitsUsed += unitsDeployed;
 

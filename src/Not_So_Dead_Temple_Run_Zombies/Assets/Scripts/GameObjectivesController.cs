@@ -96,8 +96,8 @@ public class GameObjectivesController : MonoBehaviour {
 
 	public bool IsLastEnemy (Entity entity) {
 		foreach (var obj in objectives) {
-			if(!obj.Optional && obj != null) {
-				return obj.TryOnEnemyKilled (entity) >= 1f; }}
-		return false;
+			if(obj != null && !obj.Optional && obj.TryOnEnemyKilled (entity) < 1f) {
+				return false; }}
+		return objectives.Exists (obj => obj != null && !obj.Optional);
 	}
 }

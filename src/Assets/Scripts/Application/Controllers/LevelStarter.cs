@@ -54,7 +54,7 @@ public class LevelStarter : MonoBehaviour
             int index = 0;
             level.Objectives.Sort(delegate (Objective x, Objective y)
             {
-                return !x.Optional && y.Optional ? -1 : 0;
+                return !x.Optional && y.Optional ? -1 : x.Optional && !y.Optional ? 1 : 0;
             });
             foreach (Objective objective in level.Objectives)
             {

@@ -202,7 +202,7 @@ public class Objective : IComparable{
 	public float TryOnEnemyKilled(Entity enemyKilled)
 	{
 		if (((type == ObjectiveType.KILL_ALL || type == ObjectiveType.KILL_TARGETS || 
-			type == ObjectiveType.KILL_MORE_THAN || type == ObjectiveType.DESTROY_BEFORE_TIME) && targets.Contains(enemyKilled))
+			type == ObjectiveType.DESTROY_BEFORE_TIME) && targets.Contains(enemyKilled)) || type == ObjectiveType.KILL_MORE_THAN
 			||	(type == ObjectiveType.DONT_KILL_SOME_ENEMIES && entities.Exists(entityPrefab =>entityPrefab.name == enemyKilled.PrefabName))) {
 			param1CurrentValue++;
 			float result = Progress;
@@ -365,7 +365,7 @@ public class Objective : IComparable{
 		});
 		
 		foreach (int key in OrderedTargets.Keys) {
-			entities = OrderedTargets[key];
+			List<Entity> entities = OrderedTargets[key];
 			amountPerEntity = new Dictionary<string, int>();
 			entities.ForEach (entity => {
 				if (!amountPerEntity.ContainsKey (entity.DisplayName)) {
@@ -380,7 +380,7 @@ public class Objective : IComparable{
 			}
 		}
 		
-		result = result.Substring (0, result.Length - 2);
+		result = result.Length > 0 ? result.Substring (0, result.Length - 2) : result;
 		return result;
 	}
 
