@@ -68,6 +68,10 @@ namespace NotSoDead.Tests
             Assert.All(Entity.findAllHumans().Where(h => h != boss), h => Assert.NotEqual(before, h.CurrentLine));
             Until(() => !boss.IsMakingDeadlyFall, 4);
             Assert.True(boss.CurrentLine.Active);
+            Line last = boss.CurrentLine;
+            Hit(boss, boss.HP);
+            Assert.False(boss.IsMakingDeadlyFall);
+            Assert.True(last.Active);
             Assert.Empty(EngineDriver.Errors);
         }
 

@@ -72,7 +72,7 @@ public class GuerrillaBoss : MultiAttackEntity {
 	IEnumerator ChangePositionWhenNoEnemyInLine () {
 		while (isAlive ()) {
 			yield return new WaitForSeconds (UnityEngine.Random.value * 0.5f);
-			if (CurrentLine.getEntitiesOnLine(true, false).Count <= 0) {
+			if (CurrentLine != null && CurrentLine.getEntitiesOnLine(true, false).Count <= 0) {
 				ChangePosition();	
 			}
 		}
@@ -274,7 +274,7 @@ public class GuerrillaBoss : MultiAttackEntity {
 		short prevHPProgress = (short)((float)HP / MaxHP * 5);
 		base.receiveDamage (damage, normalDamage, attackElement, statusSet, attacker, smashed, hitPrefab, attackSoundEvent);
 		short newHPProgress = (short)((float)HP / MaxHP * 5);
-		if (newHPProgress < prevHPProgress) {
+		if (newHPProgress < prevHPProgress && isAlive ()) {
 			if (prevHPProgress != 5 || newHPProgress < 4) {
 				startDeadlyJump();
 			}

@@ -653,6 +653,7 @@ public class Entity : MonoBehaviour {
 	private bool endReached=false;
 
 	private bool alreadyHit = false;
+	private bool counterAttacking = false;
 
 	private const bool instantiateHitParticle = true;
 
@@ -927,9 +928,11 @@ public class Entity : MonoBehaviour {
 				if (attacker == this.gameObject) {
 					return;
 				}
-				if (hero != null && InRange(hero, true)) {
+				if (hero != null && !hero.counterAttacking && InRange(hero, true)) {
 					dmg = AttacksParameters.CalcDamage (attackConfig, hero);
+					counterAttacking = true;
 					hero.receiveDamage (dmg, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, hero), this.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
+					counterAttacking = false;
 					controller.attack ();
 				}
 			}
@@ -941,7 +944,7 @@ public class Entity : MonoBehaviour {
 			stateEffect = StateEffect.CreateEffect (statusSet, this);
 			controller.SetState (statusSet);
 		} else {
-			if (stateEffect == statusSet) {
+			if (stateEffect.State == statusSet) {
 				stateEffect.ResetEffect ();
 			} else {
 				if (AttacksParameters.CompareStatus (statusSet.AsElement (), stateEffect.State.AsElement ()) >= 0) {
@@ -977,7 +980,9 @@ public class Entity : MonoBehaviour {
 		}
 		NotificationCenterCS.DefaultCenter.PostNotification (this, "OnEnemyKilled");
 		if (AttackConfig != null && AttackConfig.AttackOnDying) {
-			controller.attack ();
+			if (controller != null) {
+				controller.attack ();
+			}
 			makeDamage ();
 		}
 	}
@@ -1018,8 +1023,8 @@ public class Entity : MonoBehaviour {
 					alreadyHit = false;
 				});
 			}
+			alreadyHit = true;
 		}
-		alreadyHit = true;
 		if (IsEnemy || isDead ()) {
 			GameManager.Instance.SleepOnPositiveHit (this);
 		}
