@@ -180,6 +180,10 @@ public class EntityController : MonoBehaviour {
 			}else {
 				transform.position+= new Vector3(0,moveY)*speed*Time.fixedDeltaTime*EntitySpeed;
 				moveX=0;
+				if(nextLine!=null && ((moveY>0 && transform.position.y>changeLineY) || (moveY<0 && transform.position.y<changeLineY))){
+					ChangeLine(nextLine);
+					nextLine=null;
+				}
 			}
 
 			if(movingSides){

@@ -39,12 +39,15 @@ public class KaratekaController : ThrowerController
 
     public override void onAnimationThrow()
     {
+        if (this.entity.isDead() || this.TargetEntity == null)
+            return;
         base.onAnimationThrow();
         this.entity.AttackConfig.AttacksLeft--;
         if (this.entity.AttackConfig.AttacksLeft == 0)
         {
             MAEntity.RemoveCurrentAttackCheckingAttackLefts();
-            this.animator.SetInteger("AttackNumber", MAEntity.AttacksDetails[0].animRef);
+            if (MAEntity.AttacksDetails.Count > 0)
+                this.animator.SetInteger("AttackNumber", MAEntity.AttacksDetails[0].animRef);
         }
         MAEntity.IsWaiting = true;
         StartCoroutine(ResumeUpdate(delayAfterThrowAttack));

@@ -61,7 +61,7 @@ public class MultiAttackEntity : Entity {
 	}
 
 	public void RemoveCurrentAttackCheckingAttackLefts() {
-		if (RemoveIfNoMoreAttackLefts(AttacksDetails.FindIndex (attackDet => attackDet.attack == AttackConfig))) {
+		if (RemoveIfNoMoreAttackLefts(AttacksDetails.FindIndex (attackDet => attackDet.attack == AttackConfig)) && AttacksDetails.Count > 0) {
 			AttackConfig = AttacksDetails [AttacksDetails.Count - 1].attack;
 			UpdateCellsInRange ();
 		}

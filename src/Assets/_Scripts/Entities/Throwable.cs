@@ -146,7 +146,7 @@ public class Throwable : Entity, IPoolUser
             RecalcFinalPosition(0f);
         }
 
-        transform.position = new Vector3(Mathf.Lerp(initialPos.x, finalPos.x, duration - remainingTime), transform.position.y, transform.position.z);
+        transform.position = new Vector3(Mathf.Lerp(initialPos.x, finalPos.x, (duration - remainingTime) / duration), transform.position.y, transform.position.z);
 
         remainingTime -= Time.fixedDeltaTime;
     }
@@ -244,6 +244,8 @@ public class Throwable : Entity, IPoolUser
         switch (TargetType)
         {
             case TargetClassification.ENTITY:
+                if (target == null)
+                    break;
                 int damage = Mathf.Max(1, AttacksParameters.CalcDamage(AttackConfig, target));
                 target.receiveDamage(damage, AttackConfig.Damage, AttackConfig.Element, AttacksParameters.CalcStatus(AttackConfig, target), Owner.gameObject, this.AttackConfig.SmashOnAttack, (Controller != null) ? Controller.AttackHitPrefab : null, AttackConfig.AttackEvent);
                 break;

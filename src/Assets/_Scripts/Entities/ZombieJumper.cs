@@ -43,6 +43,9 @@ public class ZombieJumper : Entity {
     **/
     private bool CanJumpOnEncounter()
     {
+        if (CurrentCell.RightCell.RelatedTile == null)
+            return false;
+
         List<Entity> entitiesPositionNextCell = EntitiesPositionController.Instance.entitiesPosition[CurrentCell.RightCell];
         
         List<Entity> entitiesPositionCurrentCell = EntitiesPositionController.Instance.entitiesPosition[CurrentCell];
