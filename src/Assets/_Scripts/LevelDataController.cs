@@ -96,6 +96,7 @@ public class LevelDataController : MonoBehaviour {
 		SpriteState state = new SpriteState ();
 		state.highlightedSprite = objectivesButtonConfiguration.hideHighlighted;
 		state.pressedSprite = objectivesButtonConfiguration.hideHighlighted;
+		hideShowTgl.spriteState = state;
 
 		//GAME_CHANGES Mascara que oscurece el fondo
 		GameManager.Instance.SetMask(true);
@@ -117,6 +118,7 @@ public class LevelDataController : MonoBehaviour {
 		SpriteState state = new SpriteState ();
 		state.highlightedSprite = objectivesButtonConfiguration.showHighlighted;
 		state.pressedSprite = objectivesButtonConfiguration.showHighlighted;
+		hideShowTgl.spriteState = state;
 
 		//GAME_CHANGES Mascara que oscurece el fondo
 		GameManager.Instance.SetMask(false);

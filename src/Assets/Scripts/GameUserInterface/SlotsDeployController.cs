@@ -155,7 +155,7 @@ public class SlotsDeployController : MonoBehaviour
         {
             totalSlotsConfigured = this.unitsInventory.UnitDetails.Count;
 
-            int totalSlotsToShow = Mathf.Min(totalSlotsConfigured, slotsToUse); //how much slots to show
+            int totalSlotsToShow = slotsToUse; //how much slots to show
             for (int i = 0; i < totalSlotsToShow; i++)
             {
                 SlotDeploy slot = slots[i];

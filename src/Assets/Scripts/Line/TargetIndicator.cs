@@ -33,7 +33,7 @@ public class TargetIndicator : MonoBehaviour
     public void Show()
     {
         if (this.showTween != null)
-            this.Stop();
+            this.Stop(true);
         
         indicatorSpriteRenderer.enabled = true;
         

@@ -16,6 +16,7 @@ public class RemainingUnitsController : MonoBehaviour
 		foreach (Transform child in slotsContainer) {
 			Destroy (child.gameObject);
 		}
+		slots.Clear ();
 	}
 
     private void createSlot(EntityData entity, int amount)

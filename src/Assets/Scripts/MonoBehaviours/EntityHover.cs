@@ -53,14 +53,17 @@ public class EntityHover : MonoBehaviour
 
     void OnMouseExit()
     {
+        CellButton covered = this.cellButtonCovered;
         if (this.cellButtonCovered != null)
         {
             this.cellButtonCovered.Button.targetGraphic.raycastTarget = false;
         }
         checkMouseHits();
-        if (this.cellButtonCovered != null)
+        if (covered != null)
         {
-            this.cellButtonCovered.Button.targetGraphic.raycastTarget = true;
+            covered.Button.targetGraphic.raycastTarget = true;
+            if (this.cellButtonCovered == null)
+                this.cellButtonCovered = covered;
         }
         ClearLastTilesSelected();
 
@@ -124,6 +127,7 @@ public class EntityHover : MonoBehaviour
                     }
                     this.cellButtonCovered = _cellButtonCovered;
                     _cellButtonCovered.Button.Select();
+                    break;
                 }
             }
 			if (_cellButtonCovered == null && this.cellButtonCovered != null)
