@@ -234,7 +234,7 @@ public class EntityRule : IRule, ICloneable
 
         cells.ForEach(cell =>
         {
-            if (cell.Enemy != null && possibleEntities.Exists(constraint => constraint.entity == cell.Enemy))
+            if (cell.Enemy != null && entitiesAmount.ContainsKey(cell.Enemy))
             {
                 currentWeight += cell.Enemy.Weight;
                 entitiesAmount[cell.Enemy]++;
@@ -321,7 +321,7 @@ public class EntityRule : IRule, ICloneable
 
         cells.ForEach(cell =>
         {
-            if (cell.Enemy != null && possibleEntities.Exists(constraint => constraint.entity == cell.Enemy))
+            if (cell.Enemy != null && entitiesAmount.ContainsKey(cell.Enemy))
             {
                 entitiesAmount[cell.Enemy]++;
             }
@@ -338,7 +338,7 @@ public class EntityRule : IRule, ICloneable
         var entitiesAmount = GetEntitiesAmount(lines);
         var bestPossibleEntities = new List<Entity>(possibleEntities.Count);
 
-        if (cell.Enemy != null && possibleEntities.Exists(constraint => constraint.entity == cell.Enemy))
+        if (cell.Enemy != null && entitiesAmount.ContainsKey(cell.Enemy))
         {
             var entityAmount = entitiesAmount[cell.Enemy];
             var entityConstraint = possibleEntities.Find(constraint => constraint.entity == cell.Enemy);
