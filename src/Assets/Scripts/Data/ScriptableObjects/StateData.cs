@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using ReferenceBoard;
-
 public class StateData : ScriptableObject {
     public enum StateFlag {
         BURNING = 1 << 0,

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using ReferenceBoard;
-
 public class TileData : ScriptableObject {
 
     [SerializeField]

@@ -1,5 +1,3 @@
-namespace ReferenceBoard { }
-
 public enum TileType
 {
     GOOD,
