@@ -173,17 +173,17 @@ public class School
     public GeneralImprovement getGeneralImprovementInProgressByType(GeneralImprovementType type)
     {
         List<GeneralImprovement> generalImprovements = getAllGeneralImprovements();
-        int minLevel = 0;
-        GeneralImprovement minIm = null;
+        int maximunLevel = 0;
+        GeneralImprovement maximunIm = null;
         foreach (GeneralImprovement im in generalImprovements)
         {
-            if (im.Type == type && im.isInProgress() && im.Level > minLevel)
+            if (im.Type == type && im.isInProgress() && im.Level > maximunLevel)
             {
-                minLevel = im.Level;
-                minIm = im;
+                maximunLevel = im.Level;
+                maximunIm = im;
             }
         }
-        return minIm;
+        return maximunIm;
     }
     public GeneralImprovement getCurrentGeneralImprovementByType(GeneralImprovementType type)
     {
@@ -237,17 +237,17 @@ public class School
     public GeneralImprovement getMaximunGeneralImprovementByType(GeneralImprovementType type)
     {
         List<GeneralImprovement> improvements = getAllGeneralImprovements();
-        int maxnLevel = 0;
-        GeneralImprovement manxIm = null;
+        int maxLevel = 0;
+        GeneralImprovement maxIm = null;
         foreach (GeneralImprovement im in improvements)
         {
-            if (im.Type == type && im.Level > maxnLevel)
+            if (im.Type == type && im.Level > maxLevel)
             {
-                manxIm = im;
-                maxnLevel = im.Level;
+                maxIm = im;
+                maxLevel = im.Level;
             }
         }
-        return manxIm;
+        return maxIm;
     }
 
     public int getGeneralImprovementMaxLvlByType(GeneralImprovementType type)
