@@ -38,17 +38,17 @@ public class RegionController: MonoBehaviour {
 		int passedLevels = 0; // Nro of passed levels
 		int completedLevels = levelsNro * 3;
 		int stars = 0; // Nro of objectives done
-		bool allNotLocked = true; // for striked levels!
+		bool allLocked = true; // for striked levels!
 
 		zoneName = lang.getString(getDisplayName(keyRegionName));
 		foreach(LevelData level in levels) {
 			levelProgress = level.LevelProgress;
 			passedLevels += levelProgress.Passed ? 1 : 0;
 			stars += levelProgress.ObjectivesDone;
-			allNotLocked &= levelProgress.Locked; // stays true only if all levels are locked
+			allLocked &= levelProgress.Locked; // stays true only if all levels are locked
 		}
 
-		if (levelsNro <= 0 || allNotLocked) {
+		if (levelsNro <= 0 || allLocked) {
 			incompleteGO.SetActive(false);
 			completedGO.SetActive(false);
 			lockedGO.SetActive(true);
