@@ -32,8 +32,8 @@ public class GlugCreator : MonoBehaviour, ISerializationCallbackReceiver
     public int Amount
     {
         get {
-            float currentMinutes = TimeManager.calcDifferenceToCurrentTime(CheckPoint);
-            return (int)Math.Min(currentMinutes * glugPerMinute / 60, MaxAmount);
+            float currentSeconds = TimeManager.calcDifferenceToCurrentTime(CheckPoint);
+            return (int)Math.Min(currentSeconds * glugPerMinute / 60, MaxAmount);
         }
     }
 
