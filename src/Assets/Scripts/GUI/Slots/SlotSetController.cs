@@ -236,7 +236,7 @@ public class SlotSet : MonoBehaviour,
         if(!draggable || dragging) {
             return;
         }
-        SlotUnitCreatedDraggable s = @getSlotUnitCreated(ZombieEntity);
+        SlotUnitCreatedDraggable s = getSlotUnitCreated(ZombieEntity);
         SendUnitsPopup sup = SendUnitsPopup.Instance;
         sup.SetData(this , s, new UnitDetail(this.ZombieEntity, 1), false);
         sup.SendUnits();
@@ -363,7 +363,7 @@ public class SlotSet : MonoBehaviour,
     }
     
     public void EmptySlot() {
-        SlotUnitCreatedDraggable s = @getSlotUnitCreated(ZombieEntity);
+        SlotUnitCreatedDraggable s = getSlotUnitCreated(ZombieEntity);
         SendUnitsPopup sup = SendUnitsPopup.Instance;
         sup.SetData(this, s, new UnitDetail(this.ZombieEntity, Remaining), false);
 		sup.SendUnits();
@@ -472,7 +472,7 @@ public class SlotSet : MonoBehaviour,
         IsFixed = isFixed;
     }
 
-    public static SlotUnitCreatedDraggable @getSlotUnitCreated(EntityData entityRelated) {
+    public static SlotUnitCreatedDraggable getSlotUnitCreated(EntityData entityRelated) {
         return new List<SlotUnitCreatedDraggable>(FindObjectsOfType<SlotUnitCreatedDraggable>()).Find(obj => obj.entityRelated == entityRelated);
     }
 
