@@ -20,7 +20,7 @@ public class UnitImprovementController : MonoBehaviour, UnitSuscriptor.IUnitCrea
         UnitSuscriptor.Instance.addObserver((UnitSuscriptor.IUnitCreationFinished)this);
         UnitSuscriptor.Instance.addObserver((UnitSuscriptor.IUnitRemoved)this);
         
-        ImprovementSuscriptor.Instance.addObserver((ImprovementSuscriptor.IUnitImprovement)this);
+        ImprovementSuscriptor.Instance.addObserver(this);
 
         gameProgress = GameProgress.getGameProgress();
         inventory = UnitsInventory.getUnitsInventory();

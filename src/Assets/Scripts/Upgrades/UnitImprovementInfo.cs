@@ -81,7 +81,7 @@ public class UnitImprovementInfo : MonoBehaviour, ImprovementSuscriptor.IUnitImp
 	// Use this for initialization
 	void Start () {
 	
-        ImprovementSuscriptor.Instance.addObserver((ImprovementSuscriptor.IUnitImprovement)this);
+        ImprovementSuscriptor.Instance.addObserver(this);
         gameProgress = GameProgress.getGameProgress();
     }
 

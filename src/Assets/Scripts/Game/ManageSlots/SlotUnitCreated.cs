@@ -94,7 +94,7 @@ public class SlotUnitCreated : MonoBehaviour, ImprovementSuscriptor.IUnitImprove
 
     void Start()
     {
-        ImprovementSuscriptor.Instance.addObserver((ImprovementSuscriptor.IUnitImprovement)this);
+        ImprovementSuscriptor.Instance.addObserver(this);
     }
 
 
