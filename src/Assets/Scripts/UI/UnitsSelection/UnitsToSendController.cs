@@ -420,10 +420,10 @@ public class UnitsToSendController :
         {
             foreach(LevelLayout.CellData cell in lD.Cells)
             {
-                EnemyPreviewController epc = (EnemyPreviewController)Instantiate(enemyPreviewPrefab);
+                EnemyPreviewController epc = Instantiate(enemyPreviewPrefab);
                 epc.transform.SetParent(humanGrid.transform, false);
                 epc.setEntity(cell.Enemy);
-                epc.transform.localPosition = new Vector3(epc.transform.position.x, epc.transform.position.y, (float)z);
+                epc.transform.localPosition = new Vector3(epc.transform.position.x, epc.transform.position.y, z);
             }
             z--;
         }
