@@ -375,7 +375,6 @@ public class UnitsToSendController :
         LevelData ld = LevelData.getSelectedLevel();
 
         int objectivesDone = ld.LevelProgress.ObjectivesDone;
-        int oD = objectivesDone;
 
         levelDataTxt.text = ld.LevelZone + " - " + ld.LevelNumber;
 
@@ -388,8 +387,8 @@ public class UnitsToSendController :
             desc.transform.localScale = Vector3.one;
             desc.transform.localPosition = Vector3.zero;
 
-            desc.setObjectiveInMenu(objective, oD > 0, ld);
-            oD--;
+            desc.setObjectiveInMenu(objective, objectivesDone > 0, ld);
+            objectivesDone--;
         }
 
         LevelProgress lp = ld.LevelProgress;
