@@ -25,32 +25,32 @@ public class ImprovementSuscriptor {
         }
     }
     public void postSelectedNotification(EntityData unitSelected) {
-        List<IUnitImprovement> existingList = new List<IUnitImprovement>();
+        List<IUnitImprovement> observersToRemove = new List<IUnitImprovement>();
         foreach (IUnitImprovement observer in unitImprovementObservers) {
             if (observer != null && observer.exists()) {
                 observer.OnUnitSelected(unitSelected);
             }
             else {
-                existingList.Add(observer);
+                observersToRemove.Add(observer);
             }
         }
 
-        foreach (IUnitImprovement observer in existingList) {
+        foreach (IUnitImprovement observer in observersToRemove) {
             removeObserver(observer);
         }
     }
     public void postImprovedNotification(EntityData unitImproved) {
-        List<IUnitImprovement> existingList = new List<IUnitImprovement>();
+        List<IUnitImprovement> observersToRemove = new List<IUnitImprovement>();
         foreach (IUnitImprovement observer in unitImprovementObservers) {
             if (observer != null && observer.exists()) {
                 observer.OnUnitLeveledUp(unitImproved);
             }
             else {
-                existingList.Add(observer);
+                observersToRemove.Add(observer);
             }
         }
 
-        foreach (IUnitImprovement observer in existingList) {
+        foreach (IUnitImprovement observer in observersToRemove) {
             removeObserver(observer);
         }
     }
@@ -65,32 +65,32 @@ public class ImprovementSuscriptor {
         }
     }
     public void postSelectedNotification(GeneralImprovementType improvementSelected) {
-        List<IGeneralImprovement> existingList = new List<IGeneralImprovement>();
+        List<IGeneralImprovement> observersToRemove = new List<IGeneralImprovement>();
         foreach (IGeneralImprovement observer in generalImprovementObservers) {
             if (observer != null && observer.exists()) {
                 observer.OnImprovementSelected(improvementSelected);
             }
             else {
-                existingList.Add(observer);
+                observersToRemove.Add(observer);
             }
         }
 
-        foreach (IGeneralImprovement observer in existingList) {
+        foreach (IGeneralImprovement observer in observersToRemove) {
             removeObserver(observer);
         }
     }
     public void postImprovedNotification(GeneralImprovementType improvementImproved) {
-        List<IGeneralImprovement> existingList = new List<IGeneralImprovement>();
+        List<IGeneralImprovement> observersToRemove = new List<IGeneralImprovement>();
         foreach (IGeneralImprovement observer in generalImprovementObservers) {
             if (observer != null && observer.exists()) {
                 observer.OnImprovementLeveledUp(improvementImproved);
             }
             else {
-                existingList.Add(observer);
+                observersToRemove.Add(observer);
             }
         }
 
-        foreach (IGeneralImprovement observer in existingList) {
+        foreach (IGeneralImprovement observer in observersToRemove) {
             removeObserver(observer);
         }
     }

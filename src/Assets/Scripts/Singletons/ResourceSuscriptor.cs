@@ -28,17 +28,17 @@ public class ResourceSuscriptor {
     }
 
     public void postNotification(ResourceDetail resDet) {
-        List<IResourceAmountChanged> existingList = new List<IResourceAmountChanged>();
+        List<IResourceAmountChanged> observersToRemove = new List<IResourceAmountChanged>();
         foreach (IResourceAmountChanged observer in this.observers) {
             if (observer != null && observer.exists()) {
                 observer.OnResourceAmountChanged(resDet);
             }
             else {
-                existingList.Add(observer);
+                observersToRemove.Add(observer);
             }
         }
 
-        foreach (IResourceAmountChanged observer in existingList) {
+        foreach (IResourceAmountChanged observer in observersToRemove) {
             observers.Remove(observer);
         }
     }
