@@ -714,7 +714,7 @@ public class Entity : MonoBehaviour {
 	}
 
 	private System.Collections.IEnumerator checkForFloorTilePeriodically() {
-		while ((Object)this != (Object)null && !isDead ()) {
+		while (this != null && !isDead ()) {
 			FloorTile newFloorTile;
 			newFloorTile = CurrentLine.getCurrentFloorTile (this.transform.position);
 			if ((newFloorTile != null && newFloorTile != CurrentFloorTile) ||
@@ -857,23 +857,23 @@ public class Entity : MonoBehaviour {
 			AttackConfig.AttacksLeft--;
 		}
 		UpdateEnemiesInRange (true);
-		int b;
+		int damage;
 		if (SingleEnemy) {
 			if (enemyInRangeOfAttack != null) {
-				b = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemyInRangeOfAttack));
-				enemyInRangeOfAttack.receiveDamage (b, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, enemyInRangeOfAttack),base.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
+				damage = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemyInRangeOfAttack));
+				enemyInRangeOfAttack.receiveDamage (damage, attackConfig.Damage, attackConfig.Element, AttacksParameters.CalcStatus (attackConfig, enemyInRangeOfAttack),this.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
 			}
 		} else {
 			StateData stateApplied;
 			float initialStateAmount = attackConfig.StatusAmount;
 			float baseStateAmount;
-			foreach (Entity notInRangeOfAttack in enemiesInRangeOfAttack) {
-				b = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, notInRangeOfAttack));
+			foreach (Entity enemy in enemiesInRangeOfAttack) {
+				damage = Mathf.Max (1,AttacksParameters.CalcDamage (attackConfig, enemy));
 				baseStateAmount = attackConfig.StatusAmount;
-				stateApplied = AttacksParameters.CalcStatus (attackConfig, notInRangeOfAttack);
+				stateApplied = AttacksParameters.CalcStatus (attackConfig, enemy);
 				initialStateAmount = attackConfig.StatusAmount;
 				attackConfig.StatusAmount = baseStateAmount; //if not set, since state amount is modified by calc status
-				notInRangeOfAttack.receiveDamage (b, attackConfig.Damage, attackConfig.Element, stateApplied, base.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
+				enemy.receiveDamage (damage, attackConfig.Damage, attackConfig.Element, stateApplied, this.gameObject, attackConfig.SmashOnAttack, Controller != null ? Controller.AttackHitPrefab : null, attackConfig.AttackEvent);
 			}
 			attackConfig.StatusAmount = initialStateAmount;
 		}
@@ -1050,20 +1050,20 @@ public class Entity : MonoBehaviour {
 			dropDropped = true;
 			float probability = Random.value;
 			float toDropChance = Random.value;
-			float percenaccu = 0;
-			int multiplier = GameProgress.getGameProgress ().calcDropPercentage ();
+			float accumulatedPercentage = 0;
+			int dropPercentage = GameProgress.getGameProgress ().calcDropPercentage ();
 			int doubleDropPerc = GameProgress.getGameProgress ().calcMultiDropPercentage ();
-			int doubleChance = (Random.value * 100 < doubleDropPerc ? 2 : 1);
-			if (toDropChance * 100 < multiplier) {
-				for (int i = 0; i < doubleChance; i++) {
+			int dropCount = (Random.value * 100 < doubleDropPerc ? 2 : 1);
+			if (toDropChance * 100 < dropPercentage) {
+				for (int i = 0; i < dropCount; i++) {
 					foreach (ResourceDropDetail rd in ResourcesDropped) {
-						percenaccu += rd.DropPercentage;
-						if (probability < percenaccu) {
+						accumulatedPercentage += rd.DropPercentage;
+						if (probability < accumulatedPercentage) {
 							rd.ResourceDropped.ResourceRelated.makeDropable (this);
 							break;
 						}
 					}
-					percenaccu = 0;
+					accumulatedPercentage = 0;
 				}
 			}
 			if (ZombieDropped != null) {
