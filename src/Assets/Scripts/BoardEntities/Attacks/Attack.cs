@@ -171,8 +171,8 @@ public class Attack : MonoBehaviour
             for (int i = 1; i <= range; i++)
             {
                 sub = i * 2 + 1; //the lenth after/before line(s) that attack can reach everyposition on the line +1
-                int lenth = i * 8;  //the total lenth of each attack indication square (not exactly a square)
-                for (int j = 0; j < lenth; j++) //loop the whole attack indication square
+                int length = i * 8;  //the total lenth of each attack indication square (not exactly a square)
+                for (int j = 0; j < length; j++) //loop the whole attack indication square
                 {
                     if (j < sub) //the "start" of the attack 
                     {
@@ -183,7 +183,7 @@ public class Attack : MonoBehaviour
                         }
                         distAcross = j - i;
                     }
-                    else if (j < lenth - sub) //the "middle" of the attack
+                    else if (j < length - sub) //the "middle" of the attack
                     {
                         distUpDown = (-i) + (j - sub) / 2 + 1;
 
@@ -197,11 +197,11 @@ public class Attack : MonoBehaviour
                     else //the "end" of the attack
                     {
                         distUpDown = i;
-                        if (j == lenth - sub)
+                        if (j == length - sub)
                         {
                             line = (i > LimitRangeOnSides ? null : Line.getLineByNumber(currentCell.lineNro + distUpDown));
                         }
-                        distAcross = j - (lenth - sub) - i;
+                        distAcross = j - (length - sub) - i;
                     }
 
                     if (line == null || (!bothSides && ((isGoingRight && distAcross <= 0) || (!isGoingRight && distAcross >= 0))))

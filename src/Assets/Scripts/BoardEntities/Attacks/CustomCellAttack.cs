@@ -30,13 +30,13 @@ public class CustomCellAttack : Attack
     public override void SetCellsInRange(List<Cell> cellsInRangeList, Cell currentCell, bool isGoingRight, bool ofAttack = false)
     {
         cellsInRangeList.Clear();
-        int countedIndex = 0;
+        int relativeCellsCount = 0;
         Cell relativeCell;
         Cell cell;
-        countedIndex = RelativeCells.Count;
+        relativeCellsCount = RelativeCells.Count;
         Line line;
 
-        for (int i = 0; i < countedIndex; i++)
+        for (int i = 0; i < relativeCellsCount; i++)
         {
             relativeCell = RelativeCells[i];
             line = Line.getLineByNumber(currentCell.lineNro + relativeCell.lineNro);
