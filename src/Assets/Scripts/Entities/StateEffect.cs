@@ -15,7 +15,7 @@ public class StateEffect : MonoBehaviour {
 	}
 
 	public static StateEffect CreateEffect(StateData stateData, Entity entity) {
-		StateEffect stateEffect = (StateEffect)new GameObject (stateData.name).AddComponent<StateEffect>();
+		StateEffect stateEffect = new GameObject (stateData.name).AddComponent<StateEffect>();
 		stateEffect.Initialize (stateData, entity);
 		stateEffect.transform.SetParent (entity.transform);
 		return stateEffect;
@@ -29,10 +29,10 @@ public class StateEffect : MonoBehaviour {
 	}
 
 	void Update () {
-		int prevRemainingTime = (int) (totalTime - remainingTime);
+		int prevElapsedTime = (int) (totalTime - remainingTime);
 		remainingTime -= Time.deltaTime;
 
-		if (prevRemainingTime != (int) (totalTime - remainingTime) && (int) (totalTime - remainingTime) >= 0) {
+		if (prevElapsedTime != (int) (totalTime - remainingTime) && (int) (totalTime - remainingTime) >= 0) {
 			entityRelated.OnStatusEffectApplied (this);
 		}
 		
