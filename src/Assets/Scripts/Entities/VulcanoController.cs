@@ -48,11 +48,11 @@ public class VulcanoController : EntityController, IPoolUser
         base.onAnimationMakeDamage();
         PoolingParticle newExplosion = GeneralPool.Instance.getObject<PoolingParticle>(this.ExplosionPrefab.name);
         newExplosion.Initialize();
-        GameObject o = newExplosion.gameObject;
-        Transform p = o.transform.parent;
-        o.transform.SetParent(this.spawningTransform);
-        o.transform.localPosition = Vector3.zero;
-        o.transform.SetParent(p);
+        GameObject explosionObject = newExplosion.gameObject;
+        Transform previousParent = explosionObject.transform.parent;
+        explosionObject.transform.SetParent(this.spawningTransform);
+        explosionObject.transform.localPosition = Vector3.zero;
+        explosionObject.transform.SetParent(previousParent);
         newExplosion.Invoke("Restore", 3f);
     }
 

@@ -36,12 +36,12 @@ public class FrankyController : EntityDurableAttackController {
         foreach(LightningRef lightning in lightnings) {
             Transform startTransform = lightning.startTransform;
             LightningBoltScript lightningBolt = lightning.lightningBolt;
-            Vector3 realizationPosition = startTransform.position;
+            Vector3 startPosition = startTransform.position;
             Vector3 target = entity.EnemyInRange.transform.position;
-			realizationPosition.z += .001f;
-			lightningBolt.StartObject.transform.position = realizationPosition;
+			startPosition.z += .001f;
+			lightningBolt.StartObject.transform.position = startPosition;
 
-			target.z = realizationPosition.z;
+			target.z = startPosition.z;
             lightningBolt.EndObject.transform.position = target;
 
 			lightningBolt.ManualMode = false;
