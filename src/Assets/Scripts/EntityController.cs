@@ -269,7 +269,7 @@ public class EntityController : MonoBehaviour {
 	}
 
 	public bool canMoveSubLineUp(){
-		if(entity.CurrentSubLine>=2){
+		if(entity.CurrentSubLine>=Entity.maxSubLine){
 			return false;
 		}
 		List<Entity> entitiesOnLine=entity.CurrentLine.getEntitiesOnLine(!entity.IsEnemy,entity.IsEnemy);
@@ -284,7 +284,7 @@ public class EntityController : MonoBehaviour {
 	}
 
 	public bool canMoveSubLineDown(){
-		if(entity.CurrentSubLine<=0){
+		if(entity.CurrentSubLine<=Entity.minSubLine){
 			
 			return false;
 		}
