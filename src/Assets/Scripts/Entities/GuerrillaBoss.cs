@@ -19,7 +19,7 @@ public class GuerrillaBoss : MultiAttackEntity {
 	private bool isMakingDeadlyFall = false;
 	private float totalTimeUntilNextDeadlyJump = 0f;
 
-	public new GuerrillaBossController BossController {
+	public GuerrillaBossController BossController {
 		get {
 			return Controller as GuerrillaBossController;
 		}
