@@ -960,9 +960,9 @@ public class Entity : MonoBehaviour {
 
 
 	protected virtual void manageDead(bool smashed) {
-		Collider2D collision;
-		if (collision = this.GetComponent<Collider2D> ()) {
-			collision.enabled = false;
+		Collider2D collider2d;
+		if (collider2d = this.GetComponent<Collider2D> ()) {
+			collider2d.enabled = false;
 		}
 		if (Controller != null) {
 			Controller.stopMovement ();
