@@ -765,21 +765,21 @@ public class Entity : MonoBehaviour {
 			case TileType.GO_BOTH:
 				bool up = newFloorTile.getSetNextDirection() == TileType.GO_UP;
 				bool canMoveInProposedDirection = false;
-				bool canMoveInBothDirs = false;
+				bool canGoDown = false;
 				if (up) {
 					canMoveInProposedDirection = controller.canMoveUp ();
 				} else {
-					canMoveInBothDirs = controller.canMoveDown ();
+					canGoDown = controller.canMoveDown ();
 				}
 				if ((up && canMoveInProposedDirection) ||
-				    (!up && !canMoveInBothDirs && controller.canMoveUp ())) {
+				    (!up && !canGoDown && controller.canMoveUp ())) {
 					if (!IgnoreFloorDeviations) {
 						forcedNextFloorTile = Line.getLineByNumber (this.CurrentLineNro - 1).getTileByNumber(CurrentFloorTile.TileNumber);
 						controller.moveUp (Speed);
 						break;
 					}
 				}
-				if ((!up && canMoveInBothDirs) ||
+				if ((!up && canGoDown) ||
 				           up && controller.canMoveDown ()) {
 					if (!IgnoreFloorDeviations) {
 						forcedNextFloorTile = Line.getLineByNumber (this.CurrentLineNro + 1).getTileByNumber(CurrentFloorTile.TileNumber);
