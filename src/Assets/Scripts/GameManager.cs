@@ -332,7 +332,7 @@ public class GameManager : MonoBehaviour {
 
 
 	private void LogLevelFinished (bool passed, int objectivesDone, bool firstTime) {
-		LevelData levelData = (LevelData) levelLoading.LevelSelected;
+		LevelData levelData = levelLoading.LevelSelected;
 	}
 
 	private string getUnitsUsed () {
@@ -360,7 +360,7 @@ public class GameManager : MonoBehaviour {
 			StartCoroutine (CleanScreen (true, 1.5f));
 		} else {
 			progress.FirstRewardClaimed = true;
-			RewardBox rewardBox = (RewardBox)Instantiate (prefab);
+			RewardBox rewardBox = Instantiate (prefab);
 			rewardBox.FlashImage = flashImg;
 			rewardBox.Reward = reward;
 			reward.ClaimReward ();

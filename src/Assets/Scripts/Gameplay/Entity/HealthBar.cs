@@ -56,8 +56,8 @@ public class HealthBar : MonoBehaviour {
 	}
 
 	public static HealthBar CreateHealthBar (Entity entity) {
-		HealthBar healthBar = ((GameObject) GameObject.Instantiate (
-			entity.IsEnemy? GameManager.Instance.HealthBarPrefabHumans : GameManager.Instance.HealthBarPrefabZombies)).GetComponent<HealthBar> ();
+		HealthBar healthBar = GameObject.Instantiate (
+			entity.IsEnemy? GameManager.Instance.HealthBarPrefabHumans : GameManager.Instance.HealthBarPrefabZombies).GetComponent<HealthBar> ();
 		healthBar.Entity = entity;
 		entity.HealthBar = healthBar;
 		healthBar.transform.SetParent (GameManager.Instance.HealthBarsContainer);
