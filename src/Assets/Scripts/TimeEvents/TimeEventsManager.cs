@@ -24,9 +24,9 @@ public class TimeEventsManager : MonoBehaviour
             get { return callback; }
         }
 
-        public TimeEvent(float evenTime, timeEventCallback callback)
+        public TimeEvent(float eventTime, timeEventCallback callback)
         {
-            this.eventTime = evenTime;
+            this.eventTime = eventTime;
             this.callback = callback;
         }
 
