@@ -58,7 +58,7 @@ public class EntityRule : IRule, ICloneable
     private List<LevelLayout.LineData> lastLines;
     private List<LevelLayout.CellData> lastCellsAffectedAsCellData;
 
-    private List<LevelLayout.LineData> lastLines2;
+    private List<LevelLayout.LineData> lastLinesForCellsAffected;
     private List<Cell> lastCellsAffected;
     private List<LevelLayout.CellData> worstCells = new List<LevelLayout.CellData>();
 
@@ -214,11 +214,11 @@ public class EntityRule : IRule, ICloneable
 
     public List<Cell> GetCellsAffected(List<LevelLayout.LineData> lines)
     {
-        if (lastLines2 == lines)
+        if (lastLinesForCellsAffected == lines)
         {
             return lastCellsAffected;
         }
-        lastLines2 = lines;
+        lastLinesForCellsAffected = lines;
         lastCellsAffected = new List<Cell>(cellsUsed);
         return lastCellsAffected;
     }
@@ -379,7 +379,7 @@ public class EntityRule : IRule, ICloneable
 
     public void SetCellOn(Cell cell, bool on)
     {
-        lastLines = lastLines2 = null;
+        lastLines = lastLinesForCellsAffected = null;
         if (HasCell(cell))
         {
             if (!on)
@@ -398,7 +398,7 @@ public class EntityRule : IRule, ICloneable
 
     public void SetCellOn(int lineNo, int colNo, bool on)
     {
-        lastLines = lastLines2 = null;
+        lastLines = lastLinesForCellsAffected = null;
         if (HasCell(lineNo, colNo))
         {
             if (!on)
@@ -432,7 +432,7 @@ public class EntityRule : IRule, ICloneable
 
     public void RemoveCell(int lineNo, int colNo)
     {
-        lastLines = lastLines2 = null;
+        lastLines = lastLinesForCellsAffected = null;
         cellsUsed.RemoveAll(cellUsed => cellUsed.lineNro == lineNo && cellUsed.cellNro == colNo);
     }
 
