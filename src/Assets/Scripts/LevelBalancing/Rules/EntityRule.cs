@@ -68,7 +68,6 @@ public class EntityRule : IRule, ICloneable
         List<LevelLayout.CellData> cells = GetCellsAffectedAsCellData(lines);
         var currentWeight = 0;
 
-        int numPossibleEntities = possibleEntities.Count;
         cells.ForEach(cell =>
         {
             if (cell.Enemy != null && possibleEntities.Exists(ruleConstraint => ruleConstraint.entity == cell.Enemy))
