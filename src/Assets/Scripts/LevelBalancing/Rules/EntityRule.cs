@@ -42,9 +42,9 @@ public class EntityRule : IRule, ICloneable
 
         public object Clone()
         {
-            var newEntity = new EntityRuleConstraint(entity, minAmount, maxAmount);
-            newEntity.attackPatern = attackPatern;
-            return newEntity;
+            var newConstraint = new EntityRuleConstraint(entity, minAmount, maxAmount);
+            newConstraint.attackPatern = attackPatern;
+            return newConstraint;
         }
     }
 
