@@ -239,14 +239,14 @@ public class LevelData : ScriptableObject
     public static int getLastLevelNumber()
     {
         int max = -1;
-        int variant;
+        int number;
         foreach (LevelData level in getAllLevels())
         {
-            if(int.TryParse(level.levelNumber, out variant))
+            if(int.TryParse(level.levelNumber, out number))
             {
-                if (variant > max)
+                if (number > max)
                 {
-                    max = variant;
+                    max = number;
                 }
             }
         }
