@@ -10,7 +10,7 @@ namespace NotSoDead.Tests
     public class CombatTests
     {
         [Fact]
-        public void Job10_AZombieBeatsAHumanOnALine()
+        public void AZombieBeatsAHumanOnALine()
         {
             Play("Level01", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Entity soldier = Human(3, 8);

@@ -22,7 +22,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job6_UnitsAreSentWithinTheWeightCapOnceTheSquadIsFullOrEveryOwnedUnitIsChosen()
+        public void UnitsAreSentWithinTheWeightCapOnceTheSquadIsFullOrEveryOwnedUnitIsChosen()
         {
             StartLevel("Level01");
             Do("click Go");
@@ -59,7 +59,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job7_TheLayoutTypesTheTilesSpawnsTheHumansAndFillsTheObjectives()
+        public void TheLayoutTypesTheTilesSpawnsTheHumansAndFillsTheObjectives()
         {
             StartLevel("Level02");
             Line line5 = Line.getLineByNumber(5), line3 = Line.getLineByNumber(3);
@@ -87,7 +87,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job7_TheFirstLevelsTutorialAsksForASlotThenForALine()
+        public void TheFirstLevelsTutorialAsksForASlotThenForALine()
         {
             StartLevel("Level01");
             Assert.Equal(3, Humans().Count);
@@ -104,7 +104,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job8_TheProceduralLevelSpawnsALayoutWithinItsRulesAndCapsTheZombiesWeight()
+        public void TheProceduralLevelSpawnsALayoutWithinItsRulesAndCapsTheZombiesWeight()
         {
             StartLevel("Level04");
             LevelData level = LevelLoading.Instance.LevelSelected;
@@ -136,7 +136,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job8_AnEntityRuleCountsOnlyItsOwnHumansKeepsOneItNeedsAndFollowsTheCellsItIsGiven()
+        public void AnEntityRuleCountsOnlyItsOwnHumansKeepsOneItNeedsAndFollowsTheCellsItIsGiven()
         {
             Fresh(null);
             LevelData level = Resources.Load<LevelData>("Levels/Level04");

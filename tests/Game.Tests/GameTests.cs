@@ -18,7 +18,7 @@ namespace NotSoDead.Tests
         static int Flags() { return Object.FindObjectsOfType<ZombieDropFlag>().Count(f => f.transform.Find("Flag").gameObject.activeSelf); }
 
         [Fact]
-        public void Job9_ALineAHumanOrADragDeploysTheSelectedUnitAndAnEmptiedSlotHandsOnToTheNext()
+        public void ALineAHumanOrADragDeploysTheSelectedUnitAndAnEmptiedSlotHandsOnToTheNext()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             SlotsDeployController deploy = GameManager.Instance.SlotsController;
@@ -39,7 +39,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job11_AKilledHumanDropsItsResourceAndTheZombieItCarried()
+        public void AKilledHumanDropsItsResourceAndTheZombieItCarried()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Assert.Equal(2, Flags());
@@ -63,7 +63,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job12_AWonLevelGivesItsRewardBoxSavesItsProgressAndLeadsToTheNextLevel()
+        public void AWonLevelGivesItsRewardBoxSavesItsProgressAndLeadsToTheNextLevel()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton5", "wait 1");
@@ -90,7 +90,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job12_AReplayKeepsTheBestTimeAndTheStarsOfTheBestRun()
+        public void AReplayKeepsTheBestTimeAndTheStarsOfTheBestRun()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton5", "wait 1");
@@ -111,7 +111,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job12_NoUnitsLeftIsADefeatAndRetryBringsBackTheSameUnits()
+        public void NoUnitsLeftIsADefeatAndRetryBringsBackTheSameUnits()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5", "click LineButton5");
@@ -126,7 +126,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Job13_EscapePausesUnderTheSettingsPanelAndResumesTheToggleTriplesTheSpeed()
+        public void EscapePausesUnderTheSettingsPanelAndResumesTheToggleTriplesTheSpeed()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton2", "key Escape");
@@ -153,7 +153,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Level01_KillAllWinsOnlyWithTheLastHuman()
+        public void KillAllWinsOnlyWithTheLastHuman()
         {
             Play("Level01", "Zombie", "Zombie", "Zombie", "Zombie", "Zombie");
             Do("click SlotDeploy1", "click LineButton1");
@@ -168,7 +168,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Level02_TheTimerAndAForbiddenZombieLoseTheLevelKillingAMarkedHumanOnlyLosesItsStar()
+        public void TheTimerAndAForbiddenZombieLoseTheLevelKillingAMarkedHumanOnlyLosesItsStar()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton5");
@@ -191,7 +191,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void Level03_TheKillOrderTheKillCountAndTheDeployLimitDecide()
+        public void TheKillOrderTheKillCountAndTheDeployLimitDecideTheLevel()
         {
             Play("Level03");
             Assert.True(Objective(ObjectiveType.ZOMBIE_COMBINATION).Passed);

@@ -13,7 +13,7 @@ namespace NotSoDead.Tests
         static void Hit(Entity entity, int damage, StateData state = null) { entity.receiveDamage(damage, damage, Element.NEUTRAL, state, null); }
 
         [Fact]
-        public void Job10_TheSpitterSpitsFromAfarTheTamerReleasesItsPetAndTheSpitterBitesIt()
+        public void TheSpitterSpitsFromAfarTheTamerReleasesItsPetAndTheSpitterBitesIt()
         {
             Play("Level05");
             School.Instance.getUnitImprovementByEntityAndLevel(Resources.Load<EntityData>("Units/Spitter"), 2).Progress = 1;
