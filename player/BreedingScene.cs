@@ -5,7 +5,7 @@ using static NotSoDead.Player.Build;
 
 namespace NotSoDead.Player
 {
-    /// <summary>MainMenu, issue 19: the breeding menu's contents, the glug machine and the resource bars (jobs 16, 17).</summary>
+    /// <summary>MainMenu: the breeding menu's contents, the glug machine and the resource bars.</summary>
     public static partial class Scenes
     {
         static readonly string[] BreedingUnits = { "Zombie", "Runner", "Brute" };

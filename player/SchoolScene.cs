@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace NotSoDead.Player
 {
-    /// <summary>MainMenu's school and workshop menus and the unit info panel (issue 18): their contents, as the scene file holds them.</summary>
+    /// <summary>MainMenu's school and workshop menus and the unit info panel: their contents, as the scene file holds them.</summary>
     public static partial class Scenes
     {
         static void SchoolMenu(SchoolMenuController menu)

@@ -7,7 +7,7 @@ using static NotSoDead.Tests.World;
 
 namespace NotSoDead.Tests
 {
-    /// <summary>School (job 14) and workshop (job 15) of the main menu. Their timers use the real clock: these tests sleep.</summary>
+    /// <summary>School and workshop of the main menu. Their timers use the real clock: these tests sleep.</summary>
     public class SchoolTests
     {
         static bool Interactable(string name) { return EngineDriver.FindActive(name).GetComponent<Button>().interactable; }
