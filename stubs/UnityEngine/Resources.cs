@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's asset side: Resources (assets read from JSON files in the output's
-// Resources folder, format in shared/DESIGN.md), Unity's serialisation rules and Instantiate's copy.
+// Resources folder, format in README.md), Unity's serialisation rules and Instantiate's copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -286,7 +286,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads objects and values from the JSON data format of shared/DESIGN.md.</summary>
+    /// <summary>Reads objects and values from the JSON data format of README.md.</summary>
     public static class JsonAssets
     {
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
