@@ -81,7 +81,7 @@ namespace NotSoDead.Player
                 GameObject go = Obj("Line" + number, board);
                 go.transform.position = new Vector3(0, CellSize * (3 - number));
                 Line line = go.AddComponent<Line>();
-                float firstCell = -5.5f - (5 - number) * Tan30 * CellSize;
+                float firstCell = -5.5f - (Lines - number) * Tan30 * CellSize;
                 Set(line, "lineNumber", number);
                 Set(line, "spawnPoint", Point("SpawnPoint", go.transform, firstCell - CellSize));
                 Set(line, "endPointRight", Point("EndPointRight", go.transform, firstCell + TilesPerLine * CellSize - CellSize / 2));
