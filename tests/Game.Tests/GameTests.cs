@@ -153,7 +153,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void KillAllWinsOnlyWithTheLastHuman()
+        public void Level01_KillAllWinsOnlyWithTheLastHuman()
         {
             Play("Level01", "Zombie", "Zombie", "Zombie", "Zombie", "Zombie");
             Do("click SlotDeploy1", "click LineButton1");
@@ -168,7 +168,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void TheTimerAndAForbiddenZombieLoseTheLevelKillingAMarkedHumanOnlyLosesItsStar()
+        public void Level02_TheTimerAndAForbiddenZombieLoseTheLevelKillingAMarkedHumanOnlyLosesItsStar()
         {
             Play("Level02", "Zombie", "Zombie", "Zombie", "Zombie", "Runner", "Runner");
             Do("click LineButton5");
@@ -191,7 +191,7 @@ namespace NotSoDead.Tests
         }
 
         [Fact]
-        public void TheKillOrderTheKillCountAndTheDeployLimitDecideTheLevel()
+        public void Level03_TheKillOrderTheKillCountAndTheDeployLimitDecide()
         {
             Play("Level03");
             Assert.True(Objective(ObjectiveType.ZOMBIE_COMBINATION).Passed);
