@@ -55,9 +55,9 @@ public class School
     //Units Improvements
     public List<UnitImprovement> getUnitImprovementByEntity(EntityData entity)
     {
-        var unitsO = getAllUnitsImprovements().FindAll(obj => obj.EntityRelated == entity);
-        unitsO.Sort((x, y) => x.Level - y.Level);
-        return unitsO;
+        var entityImprovements = getAllUnitsImprovements().FindAll(obj => obj.EntityRelated == entity);
+        entityImprovements.Sort((x, y) => x.Level - y.Level);
+        return entityImprovements;
     }
     /// <summary>
     /// Devuelve el nivel solicitado desde cualquier estado
@@ -388,11 +388,11 @@ public class School
         {
             string[] unitData = splittedData[1].Split('¿');
             
-            foreach (string uniteItem in unitData)
+            foreach (string unitItem in unitData)
             {
-                if (uniteItem.Length > 0)
+                if (unitItem.Length > 0)
                 {
-                    UnitImprovement.ParseAndLoad(uniteItem);
+                    UnitImprovement.ParseAndLoad(unitItem);
                 }
             }
         }

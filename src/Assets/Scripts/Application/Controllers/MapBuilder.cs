@@ -89,8 +89,8 @@ public class MapBuilder : MonoBehaviour
 
                 if (i < splineDetail.curvesRelated.Count - 1)
                 {
-                    float curve1Length = spline.CalculateCurveLength(endPointIndex);
-                    int pathDotsQuantity = (int)(curve1Length / pathDotDistance);
+                    float curveLength = spline.CalculateCurveLength(endPointIndex);
+                    int pathDotsQuantity = (int)(curveLength / pathDotDistance);
 
                     bool playerCantFollowPath = curveNext.IsLevelPoint() && (curveNext.LevelRelated.LevelProgress.Locked || !GameProgress.getGameProgress().areUnitImprovementsReached(curveNext.LevelRelated.ImprovementRequirements))
                         || curveNext.IsRewardPoint() && !curveNext.Reward.levelRelated.LevelProgress.Passed;
@@ -102,7 +102,7 @@ public class MapBuilder : MonoBehaviour
                         dotTransform.transform.position = pathDotPosition;
                     }
 
-                    currentLength += curve1Length;
+                    currentLength += curveLength;
                 }
 
                 endPointIndex += 3;

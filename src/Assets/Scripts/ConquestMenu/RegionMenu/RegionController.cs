@@ -36,7 +36,7 @@ public class RegionController: MonoBehaviour {
 		int levelsNro = levels.Length;
 		LevelProgress levelProgress;
 		int passedLevels = 0; // Nro of passed levels
-		int completedLevels = levelsNro * 3;
+		int maxStars = levelsNro * 3;
 		int stars = 0; // Nro of objectives done
 		bool allLocked = true; // for striked levels!
 
@@ -67,9 +67,9 @@ public class RegionController: MonoBehaviour {
 				// write name
 				completeregionNameTxt.text = zoneName;
 				// get stars stats
-				if (stars < completedLevels) {
+				if (stars < maxStars) {
 					completedBackgroundImg.sprite = incompleteStarsSpr;
-					starsCompletedTxt.text = stars.ToString("00") + "/" + completedLevels.ToString("00");
+					starsCompletedTxt.text = stars.ToString("00") + "/" + maxStars.ToString("00");
 				} else {
 					completedBackgroundImg.sprite = completeStarsSpr;
 					starsCompletedTxt.text = lang.getString("ConquestRegion_Completed");
