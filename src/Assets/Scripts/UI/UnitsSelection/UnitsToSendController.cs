@@ -440,7 +440,7 @@ public class UnitsToSendController :
 
     public bool IsSameKind(EntityData entity1, EntityData entity2)
     {
-        UnitKindSet uks = unitKindSets.Find(uaa => uaa.Entities.Contains(entity1) && uaa.Entities.Contains(entity2));
+        UnitKindSet uks = unitKindSets.Find(kindSet => kindSet.Entities.Contains(entity1) && kindSet.Entities.Contains(entity2));
         return uks != null;
     }
 
@@ -451,13 +451,13 @@ public class UnitsToSendController :
 
     public void AddEntityKind(EntityData entity)
     {
-        UnitKindSet uaa = unitKindSets.Find(uks => uks.Entities.Contains(entity));
-        if (uaa.UnitSent != entity) uaa.UnitSent = entity;
+        UnitKindSet uks = unitKindSets.Find(kindSet => kindSet.Entities.Contains(entity));
+        if (uks.UnitSent != entity) uks.UnitSent = entity;
     }
 
     public void RemoveEntityKind(EntityData entity)
     {
-        UnitKindSet uaa = unitKindSets.Find(uks => uks.Entities.Contains(entity));
-        if (uaa.UnitSent == entity) uaa.UnitSent = null;
+        UnitKindSet uks = unitKindSets.Find(kindSet => kindSet.Entities.Contains(entity));
+        if (uks.UnitSent == entity) uks.UnitSent = null;
     }
 }
