@@ -66,7 +66,7 @@ public class LevelLoading : MonoBehaviour {
 		Line currentLine;
 		List<Objective> objectives = LevelSelected.Objectives;
 		objectives.Sort ();
-		List<TileData> possibleTiles = LevelSelected.PosssibleTiles;
+		List<TileData> possibleTiles = LevelSelected.PossibleTiles;
 		objectives.ForEach (delegate(Objective obj) {
 			obj.clean();
 		});

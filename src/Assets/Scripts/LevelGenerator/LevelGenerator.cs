@@ -142,24 +142,24 @@ public class LevelGenerator
         if (cellsToEdit.Count == 0)
             return assignation;
 
-        Cell unssignedCell = PopUnassignedCell(cellsToEdit);
-        List<EntityRule.EntityRuleConstraint> possibleValues = GetPossibleValuesForCell(unssignedCell);
+        Cell unassignedCell = PopUnassignedCell(cellsToEdit);
+        List<EntityRule.EntityRuleConstraint> possibleValues = GetPossibleValuesForCell(unassignedCell);
 
         for (int i = 0; i < possibleValues.Count; i++)
         {
-            if (TryConstraintsForValue(unssignedCell, possibleValues[i], cellsToEditOriginal, cellsAssigned))
+            if (TryConstraintsForValue(unassignedCell, possibleValues[i], cellsToEditOriginal, cellsAssigned))
             {
-                AssignValue(assignation, unssignedCell, possibleValues[i]);
+                AssignValue(assignation, unassignedCell, possibleValues[i]);
                 var result = RecursiveBacktracking(assignation, cellsToEdit);
 
                 if (cellsToEdit.Count == 0)
                     return assignation;
 
-                UnassignCell(assignation, unssignedCell);
+                UnassignCell(assignation, unassignedCell);
             }
         }
 
-        cellsToEdit.Add(unssignedCell);
+        cellsToEdit.Add(unassignedCell);
         return null;
     }
 

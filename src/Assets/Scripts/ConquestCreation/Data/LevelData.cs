@@ -151,7 +151,7 @@ public class LevelData : ScriptableObject
 
     public List<EntityRule> EntityRules { get { return entityRules; } }
 
-    public List<TileData> PosssibleTiles { get { return LevelLayout.PosssibleTiles; } }
+    public List<TileData> PossibleTiles { get { return LevelLayout.PossibleTiles; } }
 
     public LevelProgress LevelProgress
     {

@@ -148,7 +148,7 @@ public class LevelLayout : ScriptableObject
     [SerializeField]
     private List<TileData> possibleTiles;
 
-    public List<TileData> PosssibleTiles { get { return possibleTiles; } }
+    public List<TileData> PossibleTiles { get { return possibleTiles; } }
 
     public void Initialize()
     {
